@@ -343,7 +343,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             bytess = (long)Convert.ToDouble(LDBcon.comClassRetStr("select bytes from vtfile where fileno='" + strfileno + "'", "bytes"));
             if (strwayy == "ftp")
             {
-                folderpath = commons.getTotalPath(treeid, "ftp");
+                folderpath = LDBcon.getTotalPath(treeid, "ftp");
                 string ftppath2 = LDBcon.comClassRetStr("select ftpPath from vtfile where fileno='" + strfileno + "'", "ftpPath");
                 if (!chk_nofile.Checked)
                 {
@@ -436,7 +436,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             else if (strwayy == "folder")
             {
                 string path2 = LDBcon.comClassRetStr("select fPath from vtfile where fileno='" + strfileno + "'", "fPath");
-                folderpath = commons.getTotalPath(treeid, "folder");
+                folderpath = LDBcon.getTotalPath(treeid, "folder");
                 if (!chk_nofile.Checked)
                 {
                     System.IO.File.Delete(Server.MapPath(sysftp.cutftpTail(folderpath) + path2));
@@ -552,7 +552,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             email.sendSystemMsg(dpdsend.SelectedValue.Trim(), logid, "文件发送通知", "文件：" + mytext.Value + "已经创建成功，请您尽快发送。", DateTime.Now, 1);
             if (chk_email.Checked)
             {
-                common.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快发送。", dpdsend.SelectedValue.Trim(), "文件发送通知", Server.MapPath(LDBcon.xmlPath));
+                email.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快发送。", dpdsend.SelectedValue.Trim(), "文件发送通知", Server.MapPath(LDBcon.xmlPath));
             }
         }
     }
@@ -1103,7 +1103,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
 
                     if (chk_email.Checked)
                     {
-                        common.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", receiver.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
+                        email.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", receiver.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
                     }
                 }
             }
@@ -1121,7 +1121,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
 
                         if (chk_email.Checked)
                         {
-                            common.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", receiver.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
+                            email.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", receiver.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
 
                         }
                     }
@@ -1137,7 +1137,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
 
                 if (chk_email.Checked)
                 {
-                    common.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", loginList.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
+                    email.dealEmail("文件：" + mytext.Value + "已经创建成功，请您尽快" + reason + "。", loginList.Trim(), titlestring, Server.MapPath(LDBcon.xmlPath));
                 }
 
             }

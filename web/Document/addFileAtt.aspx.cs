@@ -144,7 +144,7 @@ public partial class Document_addFileAtt : System.Web.UI.Page
                     try
                     {
                         Stream s = File1.PostedFile.InputStream;
-                        Fileupload.insertFileToSqlBl(con, transaction, sSQL, "@fcontents", CryptoHelp.getStreamBytes(s));
+                        Fileupload.insertFileToSqlBl(sSQL, "@fcontents", CryptoHelp.getStreamBytes(s), con, transaction);
                         s.Close();
                         Label3.Text = "操作结果：添加文件附件成功！";
                         Label3.Visible = true;

@@ -196,7 +196,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                     tmffname=dr["ftppath"].ToString();
                     if(theTreeid!="")
                     {
-                        fcontList=commons.getTotalPath(dr["treeid"].ToString(),"ftp");
+                        fcontList=LDBcon.getTotalPath(dr["treeid"].ToString(),"ftp");
                     }
                 }
                 else if(theSaveWay=="folder")
@@ -204,7 +204,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                     fpath=dr["fpath"].ToString();
                     if(theTreeid!="")
                     {
-                        treepath=commons.getTotalPath(dr["treeid"].ToString(),"folder");
+                        treepath=LDBcon.getTotalPath(dr["treeid"].ToString(),"folder");
                     }
                 }
             }
@@ -334,7 +334,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                 {
                     try
                     {
-                        string ftpfname=commons.getTotalPath(theTreeid,"ftp")+tmffname;
+                        string ftpfname=LDBcon.getTotalPath(theTreeid,"ftp")+tmffname;
                         CryptoHelp.deleteFtpFile(ftpfname);                           
                     }
                     catch
@@ -345,7 +345,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                 {
                     try
                     {
-                        System.IO.File.Delete(Server.MapPath(commons.getTotalPath(theTreeid,"folder")+fpath));
+                        System.IO.File.Delete(Server.MapPath(LDBcon.getTotalPath(theTreeid,"folder")+fpath));
                     }
                     catch{}
                 }

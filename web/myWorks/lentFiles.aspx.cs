@@ -263,7 +263,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
                 con.Close();
             }
             string uname =LDBcon.comClassRetStr("select uname from vtUser where loginid='" + loginid + "'", "uname");
-            BelveTia.insertvtLog( uname, "删除借阅申请记录：文件编号： " + fileno, "借阅申请操作", DateTime.Now );
+            XJone.insertvtLog( uname, "删除借阅申请记录：文件编号： " + fileno, "借阅申请操作", DateTime.Now );
             
 
             string js = "<script>window.parent['homeLeft'].location='appleft.aspx?a=0'</script>";

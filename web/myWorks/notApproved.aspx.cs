@@ -103,7 +103,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
             {
                 string strid = LDBcon.comClassRetStr("select treeid from vtfile where fileno='" + fno + "'", "treeid");
                 string tpath = LDBcon.comClassRetStr("select ftppath from vtfile where fileno='" + fno + "'", "ftppath");
-                tpath = sysftp.cutftpTail(commons.getTotalPath(strid, "ftp")) + tpath;
+                tpath = sysftp.cutftpTail(LDBcon.getTotalPath(strid, "ftp")) + tpath;
                 sysftp.FtpManager2(tpath.Trim(), "DeleteFile", Label3, "");
 
             }
@@ -111,7 +111,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
             {
                 string strid = LDBcon.comClassRetStr("select treeid from vtfile where fileno='" + fno + "'", "treeid");
                 string p = LDBcon.comClassRetStr("select fpath from vtfile where fileno='" + fno + "'", "fpath");
-                p = sysftp.cutftpTail(commons.getTotalPath(strid, "folder")) + p;
+                p = sysftp.cutftpTail(LDBcon.getTotalPath(strid, "folder")) + p;
                 File.Delete(Server.MapPath(p));
             }
             cmd.CommandText = "delete from vtfile where fileno='" + fno + "'";

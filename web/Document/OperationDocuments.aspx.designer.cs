@@ -1,0 +1,4 @@
+public partial class Document_OperationDocuments
+{
+    protected System.Web.UI.WebControls.TreeView TreeView1;
+}

@@ -1,0 +1,3 @@
+public partial class Document_selectFtpFolder
+{
+}

@@ -1,0 +1,5 @@
+public partial class index
+{
+    protected System.Web.UI.WebControls.Label lbl_right;
+    protected System.Web.UI.WebControls.Label lbl_client;
+}

@@ -1,0 +1,4 @@
+public partial class myApp_error
+{
+    protected System.Web.UI.WebControls.Label Label1;
+}

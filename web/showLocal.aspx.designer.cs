@@ -1,0 +1,4 @@
+public partial class showLocal
+{
+    protected System.Web.UI.WebControls.TreeView TreeView1;
+}
