@@ -52,6 +52,7 @@ public class SiteFixture : IDisposable
             .Replace("@PORT@", WebPort.ToString()).Replace("@FCGI@", fcgi.ToString()).Replace("@DATA@", Dir + "/nginx"));
         Start("nginx", "-c " + Dir + "/nginx.conf -p " + Dir + "/nginx");
         foreach (int p in new[] { FtpPort, SmtpPort, fcgi, WebPort }) WaitPort(p);
+        for (int i = 0; i < 20 && Browser().Get("login.aspx").Status != 200; i++) Thread.Sleep(500);
     }
 
     public void Dispose()

@@ -153,7 +153,7 @@ namespace xzwj
                         //=====================================
                         if (savetype.ToLower() == "folder")
                         {
-                            folderFile_path = sysftp.cutftpTail(ftproot) 
+                            folderFile_path = sysftp.addftpTail(ftproot) 
                                 + sysftp.cutftpTail(LDBcon.getTotalPath(Convert.ToString(dr[10]).Trim(), "folder").Substring(2))
                                 + Convert.ToString(dr[9]).Trim();
                         }
@@ -268,7 +268,7 @@ namespace xzwj
                         filelx = strText[7];  //文件的类型                    
                         savetype = "folder"; //项目文件管理中的版本控制--采用folder明文上传/下载                        
 
-                        folderFile_path = sysftp.cutftpTail(ftproot) 
+                        folderFile_path = sysftp.addftpTail(ftproot) 
                             + sysftp.cutftpTail(LDBcon.getTotalPath_pfile(Convert.ToString(dr[7]).Trim(), "folder").Substring(2))
                             + Convert.ToString(dr[6]).Trim();
                     }
@@ -324,7 +324,7 @@ namespace xzwj
                         fileftp = Convert.ToString(dr[8]).Trim(); //存储FTP路径
                         if (savetype == "folder")
                         {
-                            folderFile_path = sysftp.cutftpTail(ftproot)
+                            folderFile_path = sysftp.addftpTail(ftproot)
                                 + sysftp.cutftpTail(LDBcon.getTotalPath(treeid, "folder").Substring(2))
                                 + Convert.ToString(dr[9]).Trim(); 
                         }
@@ -426,7 +426,7 @@ namespace xzwj
                         fileftp = Convert.ToString(dr[7]).Trim(); //存储FTP路径
                         if (savetype == "folder")
                         {
-                            folderFile_path = sysftp.cutftpTail(ftproot)
+                            folderFile_path = sysftp.addftpTail(ftproot)
                                 + sysftp.cutftpTail(LDBcon.getTotalPath(treeid, "folder").Substring(2))
                                 + Convert.ToString(dr[8]).Trim(); 
                         }
@@ -577,7 +577,7 @@ namespace xzwj
                             string rootPath = LDBcon.comClassRetStr("select ftppath from ftplogin where ftpdefault=1", "ftppath");
                             folderFile_path = LDBcon.comClassRetStr("select fpath from vtfile where fileno=" + SqlLiteral(fid), "fpath");
 
-                            folderFile_path = sysftp.cutftpTail(rootPath)
+                            folderFile_path = sysftp.addftpTail(rootPath)
                                             + sysftp.cutftpTail(LDBcon.getTotalPath(recordId, "folder").Substring(2))
                                             + folderFile_path; //服务器上相对文件的路径
 
@@ -945,7 +945,7 @@ namespace xzwj
             string name;
             foreach (string file in dir)
             {
-                name = file.Substring(file.LastIndexOf("\\") + 1);
+                name = Path.GetFileName(file);
                 if (fname == name)
                 {
                     return true;

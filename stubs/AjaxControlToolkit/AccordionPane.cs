@@ -17,7 +17,7 @@ namespace AjaxControlToolkit
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public ITemplate Header { get; set; }
 
-        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateInstance(TemplateInstance.Single)]
         public ITemplate Content { get; set; }
 
         protected override HtmlTextWriterTag TagKey

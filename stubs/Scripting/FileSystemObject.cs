@@ -30,7 +30,8 @@ namespace Scripting
         // A missing or unreadable folder is given all the same; it just has no subfolders.
         public Folder GetFolder(string FolderPath)
         {
-            return new Folder(FolderPath);
+            // A drive's Path on Linux is its mount point ("/"), so "drive + '/' + name" starts with "//".
+            return new Folder(FolderPath.StartsWith("//") ? FolderPath.Substring(1) : FolderPath);
         }
     }
 }

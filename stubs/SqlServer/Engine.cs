@@ -1,17 +1,10 @@
 // Stands in for Microsoft SQL Server (a small working replacement; no real SQL Server can be had here).
 // Engine: runs translated statements on SQLite.
-// Concurrency model: ONE shared SQLite connection for all TDS sessions, every batch runs under one lock,
-// and each batch's rows are read to the end (buffered) before the lock is let go, so a client that
-// reads a result slowly, or opens a second connection while it reads, never blocks anyone.
-// Transactions are SQLite savepoints named after the session: a session's BEGIN while no transaction
-// is open starts the SQLite transaction; a BEGIN by another session while one is open nests inside it
-// (its ROLLBACK undoes only its own part). Statements of sessions without a transaction of their own run
-// inside whatever transaction is open, so a page that opens a transaction and then reads or writes
-// through other connections sees its own changes and never meets "database is locked" or a deadlock.
-// Limits: a nested transaction ends with the outer one (the outer commit commits it, the outer
-// rollback undoes it), and work of sessions without a transaction done while another session's
-// transaction is open is undone if that transaction rolls back. Backup (VACUUM INTO) fails while a
-// transaction is open.
+// Concurrency model: each TDS session has its own SQLite connection to the database file (WAL journal),
+// as each SQL Server session is its own. Readers never block and see what is committed; a writer waits
+// (busy timeout) while another session's transaction holds the write lock. A transaction is a SQLite
+// savepoint, which takes no lock until its first statement, so a transaction begun and never used holds
+// nothing. Backup (VACUUM INTO) fails while this session has a transaction open.
 using Microsoft.Data.Sqlite;
 using SQLitePCL;
 
@@ -28,17 +21,17 @@ sealed class SqlError : Exception { public SqlError(string m) : base(m) { } }
 
 sealed class Engine
 {
-    readonly object gate = new object();
     readonly SqliteConnection conn;
     readonly sqlite3 db;
-    readonly List<int> savepoints = new List<int>();   // sessions with an open transaction, outermost first
+    readonly List<int> savepoints = new List<int>();   // the session's open transaction, if any
 
     public Engine(string path)
     {
         conn = new SqliteConnection("Data Source=" + path + ";Pooling=False");
         conn.Open();
         db = conn.Handle;
-        Run("PRAGMA busy_timeout=5000");
+        Run("PRAGMA busy_timeout=15000");
+        Run("PRAGMA journal_mode=WAL");
     }
 
     public void Close() => conn.Close();
@@ -53,25 +46,22 @@ sealed class Engine
     {
         var results = new List<Result>();
         error = null;
-        lock (gate)
+        try
         {
-            try
+            foreach (string s in TSql.Translate(tsql))
             {
-                foreach (string s in TSql.Translate(tsql))
+                if (s == null) { results.Add(new Result()); continue; }
+                string rest = s;
+                while (!string.IsNullOrWhiteSpace(rest))
                 {
-                    if (s == null) { results.Add(new Result()); continue; }
-                    string rest = s;
-                    while (!string.IsNullOrWhiteSpace(rest))
-                    {
-                        if (raw.sqlite3_prepare_v2(db, rest, out sqlite3_stmt st, out string tail) != raw.SQLITE_OK)
-                            throw new SqlError(raw.sqlite3_errmsg(db).utf8_to_string());
-                        using (st) if (st != null) results.Add(Step(st, rest, args, ref identity));
-                        rest = tail;
-                    }
+                    if (raw.sqlite3_prepare_v2(db, rest, out sqlite3_stmt st, out string tail) != raw.SQLITE_OK)
+                        throw new SqlError(raw.sqlite3_errmsg(db).utf8_to_string());
+                    using (st) if (st != null) results.Add(Step(st, rest, args, ref identity));
+                    rest = tail;
                 }
             }
-            catch (Exception e) { error = e.Message; }
         }
+        catch (Exception e) { error = e.Message; }
         return results;
     }
 
@@ -129,19 +119,16 @@ sealed class Engine
 
     public void Begin(int session)
     {
-        lock (gate) { if (!savepoints.Contains(session)) { Run("SAVEPOINT s" + session); savepoints.Add(session); } }
+        if (!savepoints.Contains(session)) { Run("SAVEPOINT s" + session); savepoints.Add(session); }
     }
 
     /// <summary>Ends the session's transaction, if it has one; the ones nested in it end with it.</summary>
     public void End(int session, bool commit)
     {
-        lock (gate)
-        {
-            int k = savepoints.IndexOf(session);
-            if (k < 0) return;
-            savepoints.RemoveRange(k, savepoints.Count - k);
-            if (!commit) Run("ROLLBACK TO s" + session);
-            Run("RELEASE s" + session);
-        }
+        int k = savepoints.IndexOf(session);
+        if (k < 0) return;
+        savepoints.RemoveRange(k, savepoints.Count - k);
+        if (!commit) Run("ROLLBACK TO s" + session);
+        Run("RELEASE s" + session);
     }
 }

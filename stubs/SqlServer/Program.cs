@@ -36,13 +36,12 @@ if (!File.Exists(db) && opt.TryGetValue("schema", out string schema))
     maker.Close();
     File.Move(fresh, db);
 }
-var engine = new Engine(db);
 int port = int.Parse(opt.GetValueOrDefault("port", "1433"));
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:" + port + " (database " + db + ")");
 while (true)
 {
-    var session = new Session(listener.AcceptTcpClient(), engine, opt["user"], opt["password"]);
+    var session = new Session(listener.AcceptTcpClient(), db, opt["user"], opt["password"]);
     new Thread(session.Run) { IsBackground = true }.Start();
 }

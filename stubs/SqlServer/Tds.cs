@@ -24,9 +24,9 @@ sealed class Session
     long tx, identity;
     bool loggedIn;
 
-    public Session(TcpClient c, Engine e, string u, string p)
+    public Session(TcpClient c, string db, string u, string p)
     {
-        client = c; engine = e; user = u; password = p;
+        client = c; engine = new Engine(db); user = u; password = p;
         c.NoDelay = true;
         net = c.GetStream();
     }
@@ -49,6 +49,7 @@ sealed class Session
         finally
         {
             try { EndTx(false); } catch (SqlError) { }
+            engine.Close();
             client.Dispose();
         }
     }

@@ -345,6 +345,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             {
                 folderpath = LDBcon.getTotalPath(treeid, "ftp");
                 string ftppath2 = LDBcon.comClassRetStr("select ftpPath from vtfile where fileno='" + strfileno + "'", "ftpPath");
+                path1 = sqlSafe(ftppath2);
                 if (!chk_nofile.Checked)
                 {
                     myloginid = LDBcon.comClassRetStr("select ftplogin from ftplogin where ftpdefault=1", "ftplogin");
@@ -364,27 +365,27 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 }
                 if (txtD1.Value.Trim() != "" && txtD2.Value.Trim() != "")
                 {
-                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',fpath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date1='{21}',date2='{22}' where fileno='{23}'";
+                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',ftppath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date1='{21}',date2='{22}' where fileno='{23}'";
                     strsql = string.Format(strsql, sqlSafe(txtkeyword.Text.Trim()), sqlSafe(fstate), sqlSafe(DropDownList1.SelectedItem.Text), sqlSafe(dpdpeople.SelectedValue), sqlSafe(dpdsend.SelectedValue), sqlSafe(txt_approver.Text.Trim()), sqlSafe(dpdDel.SelectedValue), sqlSafe(dpdupdate.SelectedValue), sqlSafe(dpdlend.SelectedValue), path1, sqlSafe(txt_checker.Text.Trim()), sqlSafe(TextBox12.Text.Trim()), bytess,na1,na2,na3,na4,na5,na6,na7,na8,dd1,dd2, strfileno);
                    
 
                 }
                 else if (txtD1.Value.Trim() != "" && txtD2.Value.Trim() == "")
                 {
-                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',fpath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date1='{21}' where fileno='{22}'";
+                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',ftppath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date1='{21}' where fileno='{22}'";
                     strsql = string.Format(strsql, sqlSafe(txtkeyword.Text.Trim()), sqlSafe(fstate), sqlSafe(DropDownList1.SelectedItem.Text), sqlSafe(dpdpeople.SelectedValue), sqlSafe(dpdsend.SelectedValue), sqlSafe(txt_approver.Text.Trim()), sqlSafe(dpdDel.SelectedValue), sqlSafe(dpdupdate.SelectedValue), sqlSafe(dpdlend.SelectedValue), path1, sqlSafe(txt_checker.Text.Trim()), sqlSafe(TextBox12.Text.Trim()), bytess, na1, na2, na3, na4, na5, na6, na7, na8, dd1, strfileno);
 
                 }
                 else if (txtD2.Value.Trim() != "" && txtD1.Value.Trim() == "")
                 {
-                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',fpath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date2='{21}' where fileno='{22}'";
+                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',ftppath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}',date2='{21}' where fileno='{22}'";
                     strsql = string.Format(strsql, sqlSafe(txtkeyword.Text.Trim()), sqlSafe(fstate), sqlSafe(DropDownList1.SelectedItem.Text), sqlSafe(dpdpeople.SelectedValue), sqlSafe(dpdsend.SelectedValue), sqlSafe(txt_approver.Text.Trim()), sqlSafe(dpdDel.SelectedValue), sqlSafe(dpdupdate.SelectedValue), sqlSafe(dpdlend.SelectedValue), path1, sqlSafe(txt_checker.Text.Trim()), sqlSafe(TextBox12.Text.Trim()), bytess, na1, na2, na3, na4, na5, na6, na7, na8, dd2, strfileno);
 
 
                 }
                 else
                 {
-                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',fpath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}' where fileno='{21}'";
+                    strsql = "update vtfile set keywords='{0}',filestate='{1}',sector='{2}',people='{3}',sender='{4}', approver='{5}',delApprover='{6}',updateapprover='{7}',lendApprover='{8}',ftppath='{9}',checker='{10}',version='{11}',bytes='{12}',nvarchar1='{13}',nvarchar2='{14}',nvarchar3='{15}',nvarchar4='{16}',nvarchar5='{17}',nvarchar6='{18}',nvarchar7='{19}',nvarchar8='{20}' where fileno='{21}'";
                     strsql = string.Format(strsql, sqlSafe(txtkeyword.Text.Trim()), sqlSafe(fstate), sqlSafe(DropDownList1.SelectedItem.Text), sqlSafe(dpdpeople.SelectedValue), sqlSafe(dpdsend.SelectedValue), sqlSafe(txt_approver.Text.Trim()), sqlSafe(dpdDel.SelectedValue), sqlSafe(dpdupdate.SelectedValue), sqlSafe(dpdlend.SelectedValue), path1, sqlSafe(txt_checker.Text.Trim()), sqlSafe(TextBox12.Text.Trim()), bytess, na1, na2, na3, na4, na5, na6, na7, na8, strfileno);
 
                 }
@@ -421,7 +422,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 }
                 if (!chk_nofile.Checked)
                 {
-                    Fileupload.insertFileToSqlBl(strsql, "@content", CryptoHelp.getStreamBytes(stream1),conn,trans);
+                    Fileupload.insertFileToSqlBl(strsql.Replace("update vtfile set ", "update vtfile set fcontents=@content,"), "@content", CryptoHelp.getStreamBytes(stream1),conn,trans);
                 }
                 else
                 {
@@ -436,6 +437,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             else if (strwayy == "folder")
             {
                 string path2 = LDBcon.comClassRetStr("select fPath from vtfile where fileno='" + strfileno + "'", "fPath");
+                path1 = sqlSafe(path2);
                 folderpath = LDBcon.getTotalPath(treeid, "folder");
                 if (!chk_nofile.Checked)
                 {
@@ -517,11 +519,11 @@ public partial class Document_CreateFile : System.Web.UI.Page
             this.sendMsgToChecker(loginid, fstate);
 
             Response.Write("<script>");
-            Response.Write("window.opener.parent['homeLeft'].location='appleft.aspx?a=0';");
+            Response.Write("window.opener.parent['homeLeft'].location='../myapp/appleft.aspx?a=0';");
             Response.Write("</script>");
 
             Response.Write("<script>");
-            Response.Write("opener.document.location='notApproved.aspx';");
+            Response.Write("opener.document.location='../myWorks/notApproved.aspx';");
             Response.Write("</script>");
         }
     }

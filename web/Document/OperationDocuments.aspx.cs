@@ -27,7 +27,7 @@ public partial class Document_OperationDocuments : System.Web.UI.Page
                     // literal.
                     int roleid = LDBcon.comClassRetInt("select roleid from vtUser where loginid='" + tree_loginid.Replace("'", "''") + "'", "RoleID");
                     string xmlstring = LDBconTow.getstring(roleid, tree_loginid);
-                    LDBcon.get2(TreeView1, xmlstring, "K0", "docList.aspx", "homeRight");
+                    LDBcon.get2(TreeView1, xmlstring, "K0", "doclist.aspx", "homeRight");
                 }
                 catch
                 {

@@ -413,7 +413,7 @@ public partial class Document_updateVer : System.Web.UI.Page
             string uname=commons.getUserInfo(ctype,"Uname");
             XJone.insertvtLog(uname,"更新文件: "+TextBox1.Text,"文件修改操作",System.DateTime.Now);
             Response.Write("<script>");
-            Response.Write("window.opener.parent['homeLeft'].location='appleft.aspx?a=0';");
+            Response.Write("window.opener.parent['homeLeft'].location='../myapp/appleft.aspx?a=0';");
             Response.Write("</script>");      
             Response.Write("<script>");
             Response.Write("opener.document.location='toUpdate.aspx';");

@@ -47,7 +47,7 @@ public partial class SystemManagement_NoticeManagement : System.Web.UI.Page
     {
         sqlstr = sqlstr.Replace("id,", "id as 序号,");
         sqlstr = sqlstr.Replace("theme,", "theme as 主题,");
-        sqlstr = sqlstr.Replace("person", "person as 创建人");
+        sqlstr = sqlstr.Replace("person,", "person as 创建人,");
         sqlstr = sqlstr.Replace(",edate", ",edate as 过期日期");
         sqlstr = sqlstr.Replace("cdate,", "cdate as 创建日期,");
         return sqlstr;

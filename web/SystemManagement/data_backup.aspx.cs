@@ -244,7 +244,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
 
         for (int i = 0; i < strFiles.Length; i++)
         {
-            string strFileName = strFiles[i].Substring(strFiles[i].LastIndexOf("\\") + 1, strFiles[i].Length - strFiles[i].LastIndexOf("\\") - 1);
+            string strFileName = Path.GetFileName(strFiles[i]);
 
             System.IO.File.Copy(strFiles[i], strToPath + "\\" + strFolderName + "\\" + strFileName, true);
         }
@@ -254,7 +254,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
         //遍历文件夹
         foreach (DirectoryInfo NextFolder in dirInfo)
         {
-            string strNextFolder = strFromPath + "\\" + NextFolder.ToString();
+            string strNextFolder = strFromPath + "\\" + NextFolder.Name;
             CopyFolder(strNextFolder, strToPath + "\\" + strFolderName);  //递归遍历
         }
     }
@@ -262,7 +262,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
     {
         DateTime currentTime = DateTime.Now;
         DateTime currentDate = currentTime.Date;
-        return currentDate.ToShortDateString();
+        return currentDate.ToString("yyyy-M-d");
     }
     private string getToDeleteDay(int days_ago)
     {

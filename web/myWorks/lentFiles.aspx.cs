@@ -266,7 +266,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
             XJone.insertvtLog( uname, "删除借阅申请记录：文件编号： " + fileno, "借阅申请操作", DateTime.Now );
             
 
-            string js = "<script>window.parent['homeLeft'].location='appleft.aspx?a=0'</script>";
+            string js = "<script>window.parent['homeLeft'].location='../myapp/appleft.aspx?a=0'</script>";
             ScriptManager.RegisterClientScriptBlock(this, GetType()," ",js,false);
             
             lblstate.Text = "删除记录操作成功！";

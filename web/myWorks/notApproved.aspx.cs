@@ -140,7 +140,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
             string uname = LDBcon.comClassRetStr("select uname from vtUser where loginid='" + loginid + "'", "uname");
             XJone.insertvtLog(uname, "删除文件记录及文件：文件编号： " + fno, "文件退回操作", System.DateTime.Now);
 
-            string scripts = "<script>window.parent['homeLeft'].location='appleft.aspx?a=0'</script>";
+            string scripts = "<script>window.parent['homeLeft'].location='../myapp/appleft.aspx?a=0'</script>";
             ScriptManager.RegisterClientScriptBlock(this, this.GetType(), " ", scripts, false);
             lbl_state.Text = "删除记录操作成功!";
             bindGrid();

@@ -14,6 +14,7 @@ public partial class sp_downfile : System.Web.UI.Page
         {
             commons.MsgBox("您的会话已经过期，请重新登录！");
             commons.closeWindow();
+            return;
         }
         if (!IsPostBack)
         {

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="NoAuthority.aspx.cs" Inherits="NoAuthority" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title>没有权限</title>
+</head>
+<body>
+    <form id="form1" runat="server"><asp:ImageMap ID="ImageMap1" runat="server" AlternateText="您没有此项操作的权限！" /></form>
+</body>
+</html>
