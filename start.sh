@@ -22,7 +22,7 @@ waitport() { for i in $(seq 1 100); do (exec 3<>/dev/tcp/127.0.0.1/$1) 2>/dev/nu
 run() { name=$1; shift; setsid "$@" >"$DATA/$name.log" 2>&1 < /dev/null & echo $! >"$DATA/$name.pid"; }
 
 [ -d web/bin ] && [ -f $SQL_DLL ] || dotnet build vtonepdm.slnx
-mkdir -p "$DATA" web/ftpFiles web/folderFiles
+mkdir -p "$DATA" web/ftpFiles web/folderFiles /var/run/vsftpd/empty
 chown ftp:ftp web/ftpFiles web/folderFiles
 chmod 755 "$WEB"
 

@@ -31,7 +31,7 @@ public class SiteFixture : IDisposable
         Copy(Path.Combine(Root, "web"), Web);
         Copy(Path.Combine(Root, "tests", "Site"), Web);
         foreach (string d in new[] { "ftpFiles", "folderFiles" }) Directory.CreateDirectory(Path.Combine(Web, d));
-        Sh("chmod 755 " + Dir + " " + Web + " && chown ftp:ftp " + Web + "/ftpFiles " + Web + "/folderFiles && chmod 777 " + Web + "/folderFiles");
+        Sh("mkdir -p /var/run/vsftpd/empty && chmod 755 " + Dir + " " + Web + " && chown ftp:ftp " + Web + "/ftpFiles " + Web + "/folderFiles && chmod 777 " + Web + "/folderFiles");
         SqlPort = FreePort(); FtpPort = FreePort(); SmtpPort = FreePort(); WebPort = FreePort();
         int fcgi = FreePort(), pasv = FreePort();
         ConStr = "Data Source=127.0.0.1," + SqlPort + ";Initial Catalog=vtonepdm;User ID=sa;Password=vtonepdm";
