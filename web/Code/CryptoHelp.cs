@@ -19,21 +19,21 @@ public class CryptoHelp
     {
         byte[] data = DESHelper.crypt(getStreamBytes(s), password, true);
         makeFolders(url);
-        FtpWebRequest req = request(url, sysftp.getFtpUserPwd("ftplogin"), sysftp.getFtpUserPwd("ftppwd"), WebRequestMethods.Ftp.UploadFile);
+        FtpWebRequest req = request(url, WebRequestMethods.Ftp.UploadFile);
         using (Stream rs = req.GetRequestStream()) rs.Write(data, 0, data.Length);
         req.GetResponse().Close();
     }
     public static void downloadfile(string user, string pwd, string url, string localPath)
     {
-        File.WriteAllBytes(localPath, DESHelper.crypt(fetch(url, user, pwd), password, false));
+        File.WriteAllBytes(localPath, DESHelper.crypt(fetch(request(url, user, pwd, WebRequestMethods.Ftp.DownloadFile)), password, false));
     }
     public static void Download_ftpFile(string url, string localPath)
     {
-        File.WriteAllBytes(localPath, fetch(url, sysftp.getFtpUserPwd("ftplogin"), sysftp.getFtpUserPwd("ftppwd")));
+        File.WriteAllBytes(localPath, fetch(request(url, WebRequestMethods.Ftp.DownloadFile)));
     }
     public static void deleteFtpFile(string url)
     {
-        request(url, sysftp.getFtpUserPwd("ftplogin"), sysftp.getFtpUserPwd("ftppwd"), WebRequestMethods.Ftp.DeleteFile).GetResponse().Close();
+        request(url, WebRequestMethods.Ftp.DeleteFile).GetResponse().Close();
     }
     private static FtpWebRequest request(string url, string user, string pwd, string method)
     {
@@ -43,9 +43,14 @@ public class CryptoHelp
         req.UseBinary = true;
         return req;
     }
-    private static byte[] fetch(string url, string user, string pwd)
+    //默认 FTP 登录的请求
+    private static FtpWebRequest request(string url, string method)
     {
-        using (WebResponse res = request(url, user, pwd, WebRequestMethods.Ftp.DownloadFile).GetResponse())
+        return request(url, sysftp.getFtpUserPwd("ftplogin"), sysftp.getFtpUserPwd("ftppwd"), method);
+    }
+    private static byte[] fetch(FtpWebRequest req)
+    {
+        using (WebResponse res = req.GetResponse())
         {
             return getStreamBytes(res.GetResponseStream());
         }
@@ -55,10 +60,11 @@ public class CryptoHelp
     {
         string root = url.Substring(0, url.IndexOf('/', url.IndexOf("//") + 2) + 1);
         string[] parts = url.Substring(root.Length).Split('/');
+        string user = sysftp.getFtpUserPwd("ftplogin"), pwd = sysftp.getFtpUserPwd("ftppwd");
         for (int i = 0; i < parts.Length - 1; i++)
         {
             root += parts[i] + "/";
-            try { request(root, sysftp.getFtpUserPwd("ftplogin"), sysftp.getFtpUserPwd("ftppwd"), WebRequestMethods.Ftp.MakeDirectory).GetResponse().Close(); }
+            try { request(root, user, pwd, WebRequestMethods.Ftp.MakeDirectory).GetResponse().Close(); }
             catch (WebException) { }
         }
     }
