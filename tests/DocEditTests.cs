@@ -178,6 +178,7 @@ public class DocEditTests
             Assert.Equal("文件修改操作", site.Scalar("select logObject from vtLog where logContent=@p0", "更新文件: " + fno));
 
             p = b.Get(UV + App(fno));
+            Assert.Equal("a.txt", p.Input("TextBox2"));
             Assert.Equal(OK, b.Upload(p, "Button1", "File1", "a.txt", B("v3"), "TextBox3", "v3", "chk_saveOld", "on").Text("Label1"));
             Assert.Equal(B("v3"), Stored(way, tree, fno));
             Assert.Equal(1, Count("select count(*) from oldVersion where fileno=@p0", fno));

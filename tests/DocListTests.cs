@@ -85,7 +85,7 @@ public class DocListTests
         Page p = b.Get("Document/doclist.aspx");
         Assert.Equal("最新文件", p.Text("Label7"));
         Assert.Equal("20", p.Text("Label9"));
-        Assert.True(Shows(p, "H9N-A1") && Shows(p, "H9N-F06"));
+        Assert.True(Shows(p, "H9N-A1") && Shows(p, "H9N-F01") && !Shows(p, "H9N-F00"));
         Assert.False(Shows(p, "H9N-TMP") || Shows(p, "H9N-NO") || Shows(p, "H9N-OUT"));
         Assert.Matches("H9N-A1 \\| 1.0 \\| 名h9_new \\|\\s+2021-01-01 \\| doc", p.Html);
         Assert.Contains("title=\"您没有选择类别\"", Button(p, "img_filemove"));
@@ -231,12 +231,21 @@ public class DocListTests
     {
         int t = Tree("h9_导");
         File(t, "H9E-1");
-        File(t, "H9E-2");
+        File(t, "H9E-2", date: "2021-02-01");
         Browser b = site.Browser("admin");
-        Page p = b.Post(b.Get("Document/doclist.aspx?id=" + t), "imgBtn_toexcel");
+        Page list = b.Get("Document/doclist.aspx?id=" + t), p = b.Post(list, "imgBtn_toexcel");
         Assert.StartsWith("application/vnd.ms-excel", p.ContentType);
         Assert.EndsWith(".xls", p.Disposition);
         Assert.Contains("<th>文件编号</th>", p.Html);
         Assert.True(p.Html.Contains("<td>H9E-1</td>") && p.Html.Contains("<td>H9E-2</td>"));
+        // after a search by person, and one with dates, the export sends the found rows
+        Page panel = b.Post(list, "ImageButton1");
+        foreach (string[] s in new[] { new[] { "people", "系统管理员", "Radio2" }, new[] { "fileno", "h9e", "Radio1", "Checkbox1", "on", "txtD1", "2021-1-1", "txtD2", "2021-1-31" } })
+        {
+            p = b.Post(b.Post(panel, "btnSubmit", new[] { "dpdKeywords", s[0], "txtKeyword", s[1], "searchWay", s[2] }.Concat(s.Skip(3)).ToArray()), "imgBtn_toexcel");
+            Assert.StartsWith("application/vnd.ms-excel", p.ContentType);
+            Assert.Contains("<td>H9E-1</td>", p.Html);
+        }
+        Assert.DoesNotContain("<td>H9E-2</td>", p.Html);
     }
 }

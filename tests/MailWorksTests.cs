@@ -46,6 +46,7 @@ public class MailWorksTests
         Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from msg where senderId='mw_s0'")));
         p = Send(b, p, "Button1", "TextBox2", "mw主题1", "TextBox3", "正文一", "CheckBox1", "on");
         Assert.Contains("发送成功！", p.Html);
+        Assert.Empty(Ticked(p));
         Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from msg where receiverId='mw_s9' and senderId='mw_s0' and topic='mw主题1' and contents='正文一' and urgent=1 and attId is null")));
 
         p = Tick(b, p, Regex.Match(p.Html, "name=\"([^\"]*CheckBox2)\"").Groups[1].Value);

@@ -390,10 +390,10 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         sqlstr = sqlstr.Replace("fileno,", "fileno as 文件编号,");
         sqlstr = sqlstr.Replace("fname,", "fname as 文件名称,");
         sqlstr = sqlstr.Replace("treeid,", "treeid as 类别id,");
-        sqlstr = sqlstr.Replace("version", "version as 版本号");
-        sqlstr = sqlstr.Replace("people", "people as 编制人");
+        sqlstr = sqlstr.Replace("version,", "version as 版本号,");
+        sqlstr = sqlstr.Replace("people,", "people as 编制人,");
         sqlstr = sqlstr.Replace("filestate,", "filestate as 文件状态,");
-        sqlstr = sqlstr.Replace("cdate", "cdate as 创建日期");
+        sqlstr = System.Text.RegularExpressions.Regex.Replace(sqlstr, "cdate(?=\\s*(,|from))", "cdate as 创建日期");
         return sqlstr;
     }
     //使用DataList方式
@@ -442,7 +442,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         objPds.DataSource = dtb.DefaultView;
         Label9.Text = dtb.Rows.Count.ToString();
         objPds.AllowPaging = true;
-        objPds.PageSize = 15;
+        objPds.PageSize = 20;
         objPds.CurrentPageIndex = currentpage - 1;
         lblTotal.Visible = false;
         linkbPrev.Visible = false;

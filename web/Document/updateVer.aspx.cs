@@ -369,8 +369,8 @@ public partial class Document_updateVer : System.Web.UI.Page
             sqlstr+=escapeSql(fname)+"',version='";    
             sqlstr+=escapeSql(theNewVer)+"',filestate='";
             sqlstr+=escapeSql(theFState)+"',udate='";      
-            sqlstr+=System.DateTime.Now+"',bytes=' "; 
-            sqlstr+=bytes+"',ftype=' "; 
+            sqlstr+=System.DateTime.Now+"',bytes='"; 
+            sqlstr+=bytes+"',ftype='"; 
             sqlstr+=escapeSql(ftype)+"'";
             sqlstr+=" where fileno='"+fileno+"'";
             cmd=new SqlCommand(sqlstr,conn,Mytrans);

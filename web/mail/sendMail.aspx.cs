@@ -114,12 +114,12 @@ public partial class SystemManagement_Default : System.Web.UI.Page
             Label2.Text = "发送失败！";
         }
 
+        ViewState["uid"] = new List<string>();
         grid1Bind();
         TextBox1.Text = "";
         TextBox2.Text = "";
         TextBox3.Text = "";
         CheckBox1.Checked = false;
-        ViewState["uid"] = new List<string>();
 
         //刷新左边太
         string script = "<script>window.parent['homeLeft'].location='./myMailleft.aspx?a=1'</script>";
