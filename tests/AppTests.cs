@@ -51,7 +51,7 @@ public class AppTests
             Assert.Contains("href=\"toDel.aspx?id=" + t + "\" target=\"homeRight\">", p.Html);
         }
         Assert.Contains("借阅申请：待批 0，同意 0，不同意 1", p.Html);
-        Assert.Contains("修改申请：待批 2，同意 0，不同意 0", p.Html);
+        Assert.Contains("修改申请：待批 2，<a href=\"../Document/toUpdate.aspx\" target=\"homeRight\">同意 0</a>，不同意 0", p.Html);
         Assert.Contains("销毁申请：待批 0，同意 1，不同意 0", p.Html);
         Assert.Equal("block", Pane(p, 3));
         Assert.Equal("none", Pane(p, 1));

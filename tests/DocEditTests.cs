@@ -207,11 +207,25 @@ public class DocEditTests
         Assert.Contains("window.close();", b.Post(p, "Button2").Html);
     }
 
+    [Fact]
+    public void ToUpdateListsApprovedModifyApplicationsUntilTheNewVersionIsStored()
+    {
+        SeedFile("DOC-H10-T1", Category("待改版"), "database", "已归档文件", B("v1"));
+        string app = "insert into fileApp (fileno,fname,lenderId,state,lenderState,cdate) values ('DOC-H10-T1','a',@p0,@p1,'修改',@p2)";
+        int ok = site.Insert(app, "admin", "同意", DateTime.Now), waiting = site.Insert(app, "admin", "待批", DateTime.Now), other = site.Insert(app, "h10_c1", "同意", DateTime.Now);
+        Browser b = site.Browser("admin");
+        Page p = b.Get("Document/toUpdate.aspx");
+        string link = Regex.Match(p.Html, "href='(updateVer.aspx\\?id=" + ok + ")'").Groups[1].Value;
+        Assert.False(link == "" || p.Html.Contains("updateVer.aspx?id=" + waiting + "'") || p.Html.Contains("updateVer.aspx?id=" + other + "'"));
+        Assert.Equal(OK, b.Upload(b.Get("Document/" + link), "Button1", "File1", "a.txt", B("v2"), "TextBox3", "v2").Text("Label1"));
+        Assert.DoesNotContain("updateVer.aspx?id=" + ok + "'", b.Get("Document/toUpdate.aspx").Html);
+    }
+
     // A rejected file of admin's and the toApproveFile row that CreateFile.aspx?id= takes
     int Rejected(string fileno, int tree, string way)
     {
         SeedFile(fileno, tree, way, "审批未通过", B("v1"));
-        return site.Insert("insert into toApproveFile (fileno,leaderid,state,cdate) values (@p0,'h10_c1','未通过',@p1)", fileno, DateTime.Now);
+        return site.Insert("insert into toApproveFile (fileno,leaderid,state,cdate) values (@p0,'h10_c1','审核退回 ',@p1)", fileno, DateTime.Now);
     }
 
     [Theory, InlineData("database"), InlineData("ftp"), InlineData("folder")]
@@ -223,7 +237,7 @@ public class DocEditTests
         site.Exec("update vtfile set checker='h10_c1;h10_c2' where fileno=@p0", fno);
         site.Exec("insert into noRightFile (fileno,forbidLoginid) values (@p0,'h10_n')", fno);
         Browser b = site.Browser("admin");
-        Page p = b.Get(CF + id);
+        Page p = b.Get("myWorks/" + Regex.Match(b.Get("myWorks/notApproved.aspx").Html, "href='(../Document/CreateFile.aspx\\?id=" + id + ")'").Groups[1].Value);
         Assert.Equal(fno + "|a.txt|v1", p.Text("lbl_fileno") + "|" + p.Input("Text1") + "|" + p.Input("TextBox12"));
         Assert.Matches("id=\"Radio" + (way == "database" ? 1 : way == "ftp" ? 2 : 3) + "\"[^>]*checked", p.Html);
         Assert.Equal(Re, b.Upload(p, "Button3", "File1", "b.txt", B("v2"), F(p, "TextBox12", "v2")).Text("lblState"));

@@ -59,6 +59,19 @@ public class MailWorksTests
         int sent = Convert.ToInt32(site.Scalar("select count(*) from msg where topic='mw主题2' and urgent=0 and attId=@p0", att));
         Assert.Equal(rank % 10 == 0 ? 10 : rank % 10, sent);
         Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from msg where topic='mw主题2' and receiverId='mw_s9'")));
+
+        // the receiver's inbox (收件箱 in top.aspx) lists both, newest first; checkMail marks the opened one read
+        site.Exec("insert into msg (receiverId,senderId,topic,cdate,del) values ('mw_s9','mw_s0','mw已删',@p0,1)", DateTime.Now);
+        Browser r = site.Browser("mw_s9");
+        Assert.Contains("href=\"mail/myMailleft.aspx\" target=\"homeLeft\" onclick=\"window.parent['homeRight'].location='mail/receiveMail.aspx'\"", r.Get("top.aspx").Html);
+        p = r.Get("mail/receiveMail.aspx");
+        Match m = Regex.Match(p.Html, "<td>邮件用户0</td><td><a href='(checkMail.aspx\\?id=\\d+)&amp;(pg=1)'[^>]*>mw主题2</a></td><td>[^<]+</td><td>未读</td>.*>mw主题1<", RegexOptions.Singleline);
+        Assert.True(m.Success && !p.Html.Contains("mw已删"));
+        Assert.Contains("正文二", r.Get("mail/" + m.Groups[1].Value + "&" + m.Groups[2].Value).Html);
+        Assert.Matches(">mw主题2</a></td><td>[^<]+</td><td>已读</td>", r.Get("mail/receiveMail.aspx").Html);
+        p = r.Get("mail/myMailleft.aspx?a=2");
+        Assert.Matches("(?s)id=\"AccordionPane3\">(?:(?!AccordionPane).)*display:block(?:(?!AccordionPane).)*href=\"toDo.aspx\" target=\"homeRight\"", p.Html);
+        Assert.Contains("href=\"receiveMail.aspx\" target=\"homeRight\"", p.Html);
     }
 
     [Fact]
@@ -135,6 +148,25 @@ public class MailWorksTests
         Assert.DoesNotContain("mw借阅乙", p.Html);
         Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from lentFile where id=@p0", w)));
         Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from vtLog where uname='借阅人' and logContent='删除借阅申请记录：文件编号： DOC-H7-L2'")));
+    }
+
+    [Fact]
+    public void ReturnedFileOpinionsShowEachUnderItsType()
+    {
+        User("mw_o1", "意见审核者"); User("mw_o2", "意见批准者");
+        int f = site.Insert("insert into vtfile (fileno,fname,fileState,loginid) values ('DOC-H7-O1','mw意见文件','审批未通过','mw_o0')");
+        int none = site.Insert("insert into vtfile (fileno,fname) values ('DOC-H7-O2','mw无意见')");
+        string back = "insert into toApproveFile (fileno,leaderid,state,leaderword,cdate) values ('DOC-H7-O1',@p0,@p1,@p2,@p3)";
+        site.Exec(back, "mw_o1", "审核退回 ", "mw请补图表", DateTime.Now);
+        site.Exec(back, "mw_o2", "批准退回 ", "mw请加签字", DateTime.Now);
+        Browser b = site.Browser("mw_o0");
+        Assert.Contains("window.open('checkApproveWords.aspx?id=' + id + '&type=' + t", b.Get("myWorks/notApproved.aspx").Html);
+        Page check = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=1"), approve = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=2");
+        Assert.Equal("DOC-H7-O1|mw意见文件", check.Text("lbl_fileno") + "|" + check.Text("lbl_fname"));
+        Assert.Matches("审核人：</td><td >意见审核者.*审核结果：</td><td>审核退回</td>.*审核意见：.*mw请补图表", check.Html);
+        Assert.Matches("批准人：</td><td >意见批准者.*批准结果：</td><td>批准退回</td>.*批准意见：.*mw请加签字", approve.Html);
+        Assert.False(check.Html.Contains("mw请加签字") || approve.Html.Contains("mw请补图表"));
+        Assert.Contains("------暂无数据------", b.Get("myWorks/checkApproveWords.aspx?id=" + none + "&type=1").Html);
     }
 
     [Fact]

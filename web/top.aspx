@@ -13,7 +13,7 @@
         <a href="myapp/appleft.aspx" target="homeLeft" onclick="window.parent['homeRight'].location='myapp/app.aspx'">我的申请</a>
         <a href="myWorks/lentFiles.aspx" target="homeRight">借阅文件</a>
         <a href="myWorks/notApproved.aspx" target="homeRight">未审批文件</a>
-        <a href="mail/toDo.aspx" target="homeRight">收件箱</a>
+        <a href="mail/myMailleft.aspx" target="homeLeft" onclick="window.parent['homeRight'].location='mail/receiveMail.aspx'">收件箱</a>
         <a href="mail/sendMail.aspx" target="homeRight">写邮件</a>
         <a href="noticeLeft.aspx" target="homeLeft" onclick="window.parent['homeRight'].location='noticeHome.aspx'">公告</a>
         <span id="sysMgt" runat="server"><a href="sysLeft.aspx" target="homeLeft" onclick="window.parent['homeRight'].location='MyXiTong.aspx'">系统管理</a></span>

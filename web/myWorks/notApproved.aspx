@@ -5,7 +5,7 @@
     <meta charset="utf-8" />
     <title>退回文件</title>
     <script type="text/javascript">
-        function px(id, t) { window.open('../myapp/checkLeaderWords.aspx?id=' + id + '&type=' + t, '', 'width=640,height=400'); }
+        function px(id, t) { window.open('checkApproveWords.aspx?id=' + id + '&type=' + t, '', 'width=640,height=400'); }
     </script>
 </head>
 <body>
@@ -39,6 +39,9 @@
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="批准意见">
                     <ItemTemplate><asp:LinkButton ID="linkb_checkleaderwords2" runat="server" Text="查看" ValidationGroup='<%# Eval("fid") %>' /></ItemTemplate>
+                </asp:TemplateField>
+                <asp:TemplateField HeaderText="重新提交">
+                    <ItemTemplate><a href='../Document/CreateFile.aspx?id=<%# Eval("id") %>' onclick="window.open(this.href, '', 'width=800,height=600'); return false;">重新提交</a></ItemTemplate>
                 </asp:TemplateField>
                 <asp:TemplateField HeaderText="删除">
                     <ItemTemplate><asp:ImageButton ID="ImageButton2" runat="server" AlternateText="删除" CommandName='<%# Eval("fileno") %>' OnClick="ImageButton2_Click" /></ItemTemplate>

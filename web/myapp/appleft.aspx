@@ -14,7 +14,7 @@
                     <Header>我的申请</Header>
                     <Content>
                         借阅申请：待批 <%= getApp("lendFile1") %>，同意 <%= getApp("lendFile2") %>，不同意 <%= getApp("lendFile3") %><br />
-                        修改申请：待批 <%= getApp("updateFile1") %>，同意 <%= getApp("updateFile2") %>，不同意 <%= getApp("updateFile3") %><br />
+                        修改申请：待批 <%= getApp("updateFile1") %>，<a href="../Document/toUpdate.aspx" target="homeRight">同意 <%= getApp("updateFile2") %></a>，不同意 <%= getApp("updateFile3") %><br />
                         销毁申请：待批 <%= getApp("delFile1") %>，同意 <%= getApp("delFile2") %>，不同意 <%= getApp("delFile3") %><br />
                         审批未通过的新文件：<%= getApp("unEAnewFile") %>
                     </Content>

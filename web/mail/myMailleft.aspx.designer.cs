@@ -1,0 +1,4 @@
+public partial class mail_myMailleft
+{
+    protected AjaxControlToolkit.Accordion Accordion1;
+}
