@@ -149,7 +149,7 @@ public class LDBcon
         }
         if (way == "ftp")
         {
-            return sysftp.addftpTail(comClassRetStr("select ftppath from ftplogin where ftpdefault=1", "ftppath")) + "ftpFiles" + path;
+            return sysftp.addftpTail(sysftp.getFtpUserPwd("ftppath")) + "ftpFiles" + path;
         }
         return "~/folderFiles" + path;
     }

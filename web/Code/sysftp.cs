@@ -15,7 +15,7 @@ public class sysftp
     {
         return path.EndsWith("/") ? path.Substring(0, path.Length - 1) : path;
     }
-    //默认 FTP 登录（ftplogin 表 ftpdefault=1 的行）的 "ftplogin" 用户名或 "ftppwd" 密码
+    //默认 FTP 登录（ftplogin 表 ftpdefault=1 的行）的 "ftplogin" 用户名、"ftppwd" 密码或 "ftppath" 地址
     public static string getFtpUserPwd(string column)
     {
         return LDBcon.comClassRetStr("select " + column + " from ftplogin where ftpdefault=1", column);
@@ -59,6 +59,6 @@ public class sysftp
         string fpath = Convert.ToString(LDBcon.retValue("select fpath from vtfile where id=@p0", "fpath", id)).Trim();
         if (fpath == "") return "";
         string treeid = Convert.ToString(LDBcon.retValue("select treeid from vtfile where id=@p0", "treeid", id));
-        return addftpTail(LDBcon.comClassRetStr("select ftppath from ftplogin where ftpdefault=1", "ftppath")) + LDBcon.getTotalPath(treeid, "folder").Substring(2) + fpath;
+        return addftpTail(getFtpUserPwd("ftppath")) + LDBcon.getTotalPath(treeid, "folder").Substring(2) + fpath;
     }
 }
