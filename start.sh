@@ -2,7 +2,9 @@
 # Starts the site with its hosts and stand-ins, all on 127.0.0.1: the SQL Server stand-in (port 1433,
 # as web/web.config says), vsftpd (2121, as the ftplogin row says), an SMTP server printing each mail
 # (25, as App_Data/vtconfig.xml says), fastcgi-mono-server4 and nginx (WEB_PORT, default 8080).
-# `./start.sh stop` ends what it started. Logs, pids and the database live in data/.
+# `./start.sh stop` ends what it started and waits (up to 10 s each) until it has exited
+# (a zombie not yet reaped counts as exited: it holds no port).
+# Logs, pids and the database live in data/.
 set -e
 cd "$(dirname "$0")"
 ROOT=$PWD; WEB=$ROOT/web; DATA=$ROOT/data
@@ -11,7 +13,9 @@ SQL_DLL=stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll
 
 stop() {
     for f in "$DATA"/*.pid; do
-        [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null || true
+        [ -f "$f" ] || continue
+        p=$(cat "$f"); kill "$p" 2>/dev/null || true
+        for i in $(seq 1 50); do grep -qs '^State:\s*[^Z[:space:]]' /proc/$p/status || break; sleep 0.2; done
         rm -f "$f"
     done
 }
