@@ -457,7 +457,7 @@ namespace xzwj
         //--下载
         private void button1_Click(object sender, EventArgs e)
         {
-            if (tableName == "vtfile")
+            if (tableName.Trim().ToLower() == "vtfile")
             {
                 try
                 {
@@ -518,7 +518,7 @@ namespace xzwj
                 else
                 { MessageBox.Show("Download file successfully !"); }
             }
-            else if (tableName == "vttree")
+            else if (tableName.Trim().ToLower() == "vttree")
             {
                 try
                 {
