@@ -97,7 +97,9 @@ public class DocEditTests
     [Fact]
     public void AddFileAttStoresTheChosenFileAsAnAttachmentOnlyWithTheRight()
     {
-        SeedFile(A, Category("附件"), "database", "已归档文件", B("x"));
+        int tree = Category("附件");
+        SeedFile(A, tree, "database", "已归档文件", B("x"));
+        site.Exec("update vtTree set ftppath=@p0 where treeid=@p1", "ftp://127.0.0.1:" + site.FtpPort + "/ftpFiles/h10_附件", tree);
         Browser b = site.Browser("admin");
         Page p = b.Get("Document/addFileAtt.aspx?fileno=" + A);
         Assert.Equal(A + "|a", p.Text("Label1") + "|" + p.Text("Label2"));
@@ -106,6 +108,9 @@ public class DocEditTests
         Assert.Equal("操作结果：添加文件附件成功！", r.Text("Label3"));
         Assert.Equal("plan|doc|database|admin|3", Row("select attfname,ftype,SaveWay,adder,bytes from attFile where fileno=@p0", A));
         Assert.Equal(B("att"), site.Scalar("select fcontents from attFile where fileno=@p0", A));
+        Assert.Equal("添加文件附件成功！", b.Upload(p, "Button1", "File1", "plan2.doc", B("att2"), "saveWay", "Radio2").Text("Label3"));
+        Assert.Equal(B("att2"), OnDisk("ftp", tree, "/" + A + "-Att-plan2.doc"));
+        Assert.Equal("ftp", site.Scalar("select SaveWay from attFile where attfname='plan2'"));
         Assert.Null(b.Post(r, "Button3").Text("Label3"));
         Assert.Contains("window.close();", b.Post(r, "Button2").Html);
 
@@ -113,7 +118,10 @@ public class DocEditTests
         p = n.Get("Document/addFileAtt.aspx?fileno=" + A);
         Assert.Contains("您没有添加文件附件的权限 ！');</script><script>window.close();", p.Html);
         Assert.Contains("您没有添加文件附件的权限 ！", n.Upload(p, "Button1", "File1", "x.doc", B("x"), "saveWay", "Radio1").Html);
-        Assert.Equal(1, Count("select count(*) from attFile where fileno=@p0", A));
+        Assert.Equal(2, Count("select count(*) from attFile where fileno=@p0", A));
+        // the file number shows as text
+        foreach (string page in new[] { "addFileAtt", "addRelated" })
+            Assert.Contains(">R&amp;D&lt;1<", b.Get("Document/" + page + ".aspx?fileno=" + Uri.EscapeDataString("R&D<1")).Html);
     }
 
     [Fact]
@@ -158,7 +166,7 @@ public class DocEditTests
     [Theory, InlineData("database"), InlineData("ftp"), InlineData("folder")]
     public void UpdateVerStoresTheNewVersionAndKeepsOrDeletesTheOldOne(string way)
     {
-        string cfg = Config("saveOldVer", "false");
+        string cfg = Config("saveOldVer", "false", "ChangeVerWhenUpdate", "false");
         try
         {
             int tree = Category("改版" + way), app;
@@ -183,6 +191,9 @@ public class DocEditTests
             Assert.Equal(B("v3"), Stored(way, tree, fno));
             Assert.Equal(1, Count("select count(*) from oldVersion where fileno=@p0", fno));
             if (way != "database") Assert.Equal("False|True", File.Exists(Disk(way, tree, n2)) + "|" + File.Exists(Disk(way, tree, n1)));
+            // the same version again, deleting the old one: the new file stays
+            Assert.Equal(OK, b.Upload(b.Get(UV + App(fno)), "Button1", "File1", "a.txt", B("v3b"), "TextBox3", "v3", "chk_saveOld", "on").Text("Label1"));
+            Assert.Equal(B("v3b"), Stored(way, tree, fno));
         }
         finally { Restore(cfg); }
     }
@@ -195,6 +206,8 @@ public class DocEditTests
         Page p = b.Get(UV + App("DOC-H10-UE", "h10_c1"));
         Assert.Equal("提示：您没有文件修改权限!", p.Text("Label1"));
         Assert.Contains("window.close();", p.Html);
+        Assert.Equal("", Val(p, "TextBox1"));
+        Assert.Equal("提示：您没有文件修改权限!", b.Upload(p, "Button1", "File1", "a.txt", B("v2"), "TextBox3", "v9").Text("Label1"));
         p = b.Get(UV + App("DOC-H10-UE"));
         Assert.Equal("提示：请输入新版本号!", b.Upload(p, "Button1", "File1", "a.txt", B("v2"), "TextBox3", "").Text("Label1"));
         Assert.Equal("错误：文件名称不能改变!", b.Upload(p, "Button1", "File1", "b.txt", B("v2"), "TextBox3", "v2").Text("Label1"));
@@ -253,6 +266,16 @@ public class DocEditTests
         Assert.Equal(Re, b.Upload(p, "Button3", "File1", "", B(""), F(p, "TextBox12", "v3", "chk_nofile", "on")).Text("lblState"));
         Assert.Equal(B("v2"), Stored(way, tree, fno));
         Assert.Equal("v3", site.Scalar("select version from vtfile where fileno=@p0", fno));
+        // a later step fails: the stored file stays; then the same name again replaces it
+        site.Exec("update vtfile set fileState='审批未通过' where fileno=@p0", fno);
+        p = b.Get(CF + site.Scalar("select min(id) from toApproveFile where fileno=@p0", fno));
+        site.Exec("alter table noRightFile rename to h10_nr");
+        try { Assert.Equal("文件重新提交失败！", b.Upload(p, "Button3", "File1", "c.txt", B("v4"), F(p, "TextBox12", "v4")).Text("lblState")); }
+        finally { site.Exec("alter table h10_nr rename to noRightFile"); }
+        Assert.Equal(B("v2"), Stored(way, tree, fno));
+        p = b.Get(CF + site.Scalar("select min(id) from toApproveFile where fileno=@p0", fno));
+        Assert.Equal(Re, b.Upload(p, "Button3", "File1", "b.txt", B("v5"), F(p, "TextBox12", "v2")).Text("lblState"));
+        Assert.Equal(B("v5"), Stored(way, tree, fno));
     }
 
     [Fact]
@@ -266,6 +289,8 @@ public class DocEditTests
         site.Exec("insert into emailAddr (loginid,email) values ('h10_c2','h10_c2@example.com')");
         Browser b = site.Browser("admin");
         Assert.Equal("文件状态错误或没有修改权限", site.Browser("h10_n").Get(CF + id).Text("lblState"));
+        Page a = b.Get(CF + id);
+        Assert.Equal("文件状态错误或没有修改权限", site.Browser("h10_n").Upload(a, "Button3", "File1", "", B(""), F(a, "chk_nofile", "on")).Text("lblState"));
         string cfg = Config("LockInChecker", "true", "LockInEApeople", "true", "LockInUpdateEApeople", "true", "LockInLendEApeople", "true", "LockInDelEApeople", "true");
         try { Assert.Equal(5, Regex.Matches(b.Get(CF + id).Html, "(?i)<[^>]*name=\"(btn_checker|btn_approver|dpdupdate|dpdlend|dpdDel)\"[^>]*disabled").Count); }
         finally { Restore(cfg); }

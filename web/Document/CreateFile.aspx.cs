@@ -198,6 +198,12 @@ public partial class Document_CreateFile : System.Web.UI.Page
         }
         string strfileno = "";
         strfileno = LDBcon.comClassRetStr("select fileno from toapproveFile where id='" + sqlSafe(Request.QueryString["id"].ToString()) + "'", "fileno");
+        //与载入时相同：只有文件的创建者能重新提交审批未通过的文件
+        if (Convert.ToString(LDBcon.retValue("select fileState from vtfile where fileno=@p0", "fileState", strfileno)).Trim() != "审批未通过" || Convert.ToString(LDBcon.retValue("select loginid from vtfile where fileno=@p0", "loginid", strfileno)).Trim() != loginid)
+        {
+            lblState.Text = "文件状态错误或没有修改权限";
+            return;
+        }
         string roleid = "";
         roleid = LDBcon.comClassRetStr("select roleid from vtuser where loginid='" + loginid + "'", "roleid");
         string fstate = "";
@@ -223,6 +229,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
             string fnamee = "";
             string strwayy = "";
             string path1 = "";
+            string oldfile = "";
             long bytess = 0;
       
 
@@ -350,7 +357,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     myloginid = LDBcon.comClassRetStr("select ftplogin from ftplogin where ftpdefault=1", "ftplogin");
                     mypwd = LDBcon.comClassRetStr("select ftppwd from ftplogin where ftpdefault=1", "ftppwd");
-                    sysftp.FtpManager(folderpath + ftppath2, myloginid, mypwd, "DeleteFile", lblState, "");
+                    oldfile = folderpath + ftppath2;//提交之后再删除旧文件
                     fnamee = common.conFFname(mytext.Value, TextBox12.Text.Trim(), Path.GetFileName(File1.PostedFile.FileName));
                     ftppath = folderpath + "/" + fnamee;
                     path1 = sqlSafe("/" + fnamee);
@@ -441,7 +448,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 folderpath = LDBcon.getTotalPath(treeid, "folder");
                 if (!chk_nofile.Checked)
                 {
-                    System.IO.File.Delete(Server.MapPath(sysftp.cutftpTail(folderpath) + path2));
+                    oldfile = Server.MapPath(sysftp.cutftpTail(folderpath) + path2);//提交之后再删除旧文件
                     fnamee = common.conFFname(mytext.Value, TextBox12.Text.Trim(), Path.GetFileName(File1.PostedFile.FileName));
                     folderpath = sysftp.addftpTail(folderpath) + fnamee;
                     File1.PostedFile.SaveAs(Server.MapPath(folderpath));
@@ -502,6 +509,19 @@ public partial class Document_CreateFile : System.Web.UI.Page
             lblState.Text = "文件重新提交成功！";
             rsbool = true;
             trans.Commit();
+            //同名的旧文件已被新文件覆盖，不删
+            if (strwayy == "ftp" && oldfile != "" && oldfile != ftppath)
+            {
+                sysftp.FtpManager(oldfile, myloginid, mypwd, "DeleteFile", null, "");
+            }
+            else if (strwayy == "folder" && oldfile != "" && oldfile != Server.MapPath(folderpath))
+            {
+                try
+                {
+                    System.IO.File.Delete(oldfile);
+                }
+                catch { }
+            }
         }
         catch
         {

@@ -11,6 +11,7 @@
             文件编号：<asp:Label ID="Label1" runat="server" /><br />
             文件名称：<asp:Label ID="Label2" runat="server" /><br />
             保存方式：<input id="Radio1" type="radio" name="saveWay" runat="server" />数据库
+            <input id="Radio2" type="radio" name="saveWay" runat="server" />FTP
             <asp:Label ID="lblftppath" runat="server" Visible="false" /><br />
             附件：<input id="File1" type="file" runat="server" /><br />
             <asp:Button ID="Button1" runat="server" Text="添加附件" OnClick="BtnAtt_Click" />

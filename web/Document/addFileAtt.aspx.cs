@@ -12,7 +12,7 @@ using System.IO;
 public partial class Document_addFileAtt : System.Web.UI.Page
 {
     /// <summary>
-    /// Default storage mode. The click handler itself takes its mode only from Radio1.
+    /// Default storage mode. The click handler takes its mode from Radio1 (database) or Radio2 (ftp).
     /// </summary>
     protected string defaultAttSaveIn = "database";
 
@@ -44,9 +44,9 @@ public partial class Document_addFileAtt : System.Web.UI.Page
                 int thisUserRoleId;
                 bool hasRight;
 
-                Label1.Text = Request.QueryString["fileno"].Trim();
+                Label1.Text = HttpUtility.HtmlEncode(Request.QueryString["fileno"].Trim());
 
-                Label2.Text = LDBcon.comClassRetStr("select fname from vtfile where fileno='" + sqlEscape(Request.QueryString["fileno"]) + "'", "fname");
+                Label2.Text = HttpUtility.HtmlEncode(LDBcon.comClassRetStr("select fname from vtfile where fileno='" + sqlEscape(Request.QueryString["fileno"]) + "'", "fname"));
                 thisUserRoleId = LDBcon.comClassRetInt("select roleid from vtuser where loginid='" + sqlEscape(loginid) + "'", "roleid");
 
                 // Without the right a close script is written, but the page still renders, so the
@@ -110,11 +110,15 @@ public partial class Document_addFileAtt : System.Web.UI.Page
 
         string sSQL = "";
 
-        // saveway stays empty unless Radio1 is checked, and an empty value falls into the default
-        // branch, which stores nothing.
+        // saveway stays empty when neither option is checked, and an empty value falls into the
+        // default branch, which stores nothing.
         if (Radio1.Checked)
         {
             saveway = "database";
+        }
+        else if (Radio2.Checked)
+        {
+            saveway = "ftp";
         }
 
         SqlConnection con = LDBcon.getcon();
@@ -129,7 +133,7 @@ public partial class Document_addFileAtt : System.Web.UI.Page
         }
 
         // The transaction is begun before the switch. The default branch and the early returns in
-        // the ftp branch leave without commit, rollback or closing the connection.
+        // the ftp branch roll it back and close the connection.
         SqlTransaction transaction = con.BeginTransaction(IsolationLevel.Serializable);
 
 
@@ -171,12 +175,16 @@ public partial class Document_addFileAtt : System.Web.UI.Page
                     if (LDBcon.checkexit(" select fileno from attfile where  fileno='" + sqlEscape(fileno) + "' and attffname='" + sqlEscape(attffname) + "'"))
                     {
                         commons.MsgBox("该文件已经存在相同文件名的附件，操作终止！");
+                        transaction.Rollback();
+                        con.Close();
                         return;
                     }
                     ftppath = lblftppath.Text;
                     if (ftppath.Trim() == "")
                     {
                         commons.MsgBox("文件类别ftp路径没有设置，操作终止！");
+                        transaction.Rollback();
+                        con.Close();
                         return;
                     }
                     // The full remote path is the category folder plus "/" plus the stored name.
@@ -215,6 +223,8 @@ public partial class Document_addFileAtt : System.Web.UI.Page
                 }
             default:
                 {
+                    transaction.Rollback();
+                    con.Close();
                     return;
                 }
         }

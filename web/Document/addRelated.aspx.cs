@@ -31,8 +31,8 @@ public partial class Document_addRelated : System.Web.UI.Page
             {
                 // Throws when fileno is absent from the query string; the empty catch below then
                 // leaves the page unfilled.
-                Label1.Text = Request.QueryString["fileno"].Trim();
-                Label2.Text = LDBcon.comClassRetStr("select fname from vtfile where fileno='" + sqlEscape(Request.QueryString["fileno"]) + "'", "fname");
+                Label1.Text = HttpUtility.HtmlEncode(Request.QueryString["fileno"].Trim());
+                Label2.Text = HttpUtility.HtmlEncode(LDBcon.comClassRetStr("select fname from vtfile where fileno='" + sqlEscape(Request.QueryString["fileno"]) + "'", "fname"));
 
                 int thisUserRoleId;
                 bool hasRight;
@@ -53,7 +53,7 @@ public partial class Document_addRelated : System.Web.UI.Page
                 // The tree of related candidates is built from the read filter for this role,
                 // rooted at "K0", with the current fileno passed in.
                 string styleSql = LDBconTow.getstring_reads(thisUserRoleId);
-                LDBcon.getRelated(TreeView1, styleSql, "K0", "", Label1.Text);
+                LDBcon.getRelated(TreeView1, styleSql, "K0", "", Request.QueryString["fileno"].Trim());
             }
             catch
             {

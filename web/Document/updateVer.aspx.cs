@@ -36,6 +36,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                 Response.Write("<script>");
                 Response.Write("window.close();");
                 Response.Write("</script>");      	
+                return;
             }
             gettext();
             TxtPeople2.Text=LDBcon.comClassRetStr("select uname from vtuser where loginid='"+loginid+"'","uname");
@@ -126,6 +127,15 @@ public partial class Document_updateVer : System.Web.UI.Page
             Response.Write("</script>");
             return;
         }
+        if(LDBcon.comClassRetStr("select lenderid from fileapp where id="+safeId(Request.QueryString["id"]),"lenderid").Trim()!=ctype.Trim())
+        {
+            Label1.Text="提示：您没有文件修改权限!";
+            Label1.Visible=true;
+            Response.Write("<script>");
+            Response.Write("window.close();");
+            Response.Write("</script>");
+            return;
+        }
 
         string strIsChangeVsion="";
         strIsChangeVsion=vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath),"ChangeVerWhenUpdate").Trim().ToLower();
@@ -211,7 +221,12 @@ public partial class Document_updateVer : System.Web.UI.Page
             dr.Close();
             dr=null;
         }
-        catch{}
+        catch
+        {
+            Label1.Text="提示：文件记录绑定错误";
+            Label1.Visible=true;
+            return;
+        }
         finally
         {
             con.Close();
@@ -328,28 +343,6 @@ public partial class Document_updateVer : System.Web.UI.Page
                     cmd.ExecuteNonQuery();
                 }
             }
-            else//如果需要删除旧的版本
-            {
-                if(theSaveWay=="ftp")
-                {
-                    try
-                    {
-                        string ftpfname=LDBcon.getTotalPath(theTreeid,"ftp")+tmffname;
-                        CryptoHelp.deleteFtpFile(ftpfname);                           
-                    }
-                    catch
-                    {
-                    }
-                }
-                else if(theSaveWay=="folder")
-                {
-                    try
-                    {
-                        System.IO.File.Delete(Server.MapPath(LDBcon.getTotalPath(theTreeid,"folder")+fpath));
-                    }
-                    catch{}
-                }
-            }
             ftppath="/"+filename   ;
             if(theSaveWay.ToLower()=="ftp" && fcontList!="")
             {
@@ -395,10 +388,32 @@ public partial class Document_updateVer : System.Web.UI.Page
             Label1.Visible=true;
             IsCommit=true;
             Mytrans.Commit();
+            if(chk_saveOld.Checked)//如果需要删除旧的版本（提交之后再删；同名的旧文件已被新文件覆盖，不删）
+            {
+                if(theSaveWay=="ftp" && tmffname.Trim()!=ftppath)
+                {
+                    try
+                    {
+                        string ftpfname=LDBcon.getTotalPath(theTreeid,"ftp")+tmffname;
+                        CryptoHelp.deleteFtpFile(ftpfname);                           
+                    }
+                    catch
+                    {
+                    }
+                }
+                else if(theSaveWay=="folder" && fpath.Trim()!=ftppath)
+                {
+                    try
+                    {
+                        System.IO.File.Delete(Server.MapPath(LDBcon.getTotalPath(theTreeid,"folder")+fpath));
+                    }
+                    catch{}
+                }
+            }
         }
         catch(Exception err)
         {
-            Mytrans.Rollback();
+            if(Mytrans!=null) Mytrans.Rollback();
             Label1.Text=err.Message;
             Label1.Visible=true;
             return;
