@@ -81,6 +81,19 @@ public class AppTests
         Assert.Equal(1, Count("select count(*) from msg where receiverId='app_ok' and senderId='app_mgr' and topic='文件修改申请审批通知' and contents like '%改一%' and toDo=1"));
         Thread.Sleep(500);
         Assert.Contains(site.Mails(), m => m.StartsWith("To: app_ok@example.com") && m.Contains("您有新的文件修改申请需要审批.文件:改一 请尽快办理."));
+        NoLongerAdministrator(b, p, t, "DOC-APP-1");
+    }
+
+    // Once the category has another administrator, the page's refresh buttons answer as its first load does
+    void NoLongerAdministrator(Browser b, Page p, int t, string fileno)
+    {
+        site.Exec("update vtTree set fileAdministrator='app_ok' where treeId=@p0", t);
+        foreach (string refresh in new[] { "Button2", "ImageButton1" })
+        {
+            Page q = b.Post(p, refresh);
+            Assert.Equal("提示：您不是该类别文件的管理员，不能执行此操作！", q.Text("Label2"));
+            Assert.DoesNotContain(">" + fileno + "<", q.Html);
+        }
     }
 
     [Fact]
@@ -122,6 +135,8 @@ public class AppTests
         Assert.Equal(1, Count("select count(*) from msg where receiverId='app_ok' and topic='文件销毁申请审批通知' and contents like '%销五%'"));
         Thread.Sleep(500);
         Assert.Contains(site.Mails(), m => m.StartsWith("To: app_ok@example.com") && m.Contains("您有新的文件销毁申请需要审批.文件:销五 请尽快办理."));
+        Assert.Contains(">DOC-APP-5<", b.Post(p, "Button2").Html);
+        NoLongerAdministrator(b, p, t, "DOC-APP-5");
     }
 
     [Fact]
@@ -129,20 +144,22 @@ public class AppTests
     {
         site.Exec("insert into vtUser (loginid,uname,roleid,state) values ('app_l1','领导一',1,1),('app_l2','领导二',1,1)");
         site.Exec("insert into vtFile (fileno,fname) values ('DOC-APP-7','审七')");
-        int a = site.Insert("insert into fileApp (fileno,approverId,state,lenderState,leaderReason,adate) values ('DOC-APP-7','app_l1','转他人','修改','请二审','2024-03-05 10:20:30')");
+        int a = site.Insert("insert into fileApp (fileno,approverId,state,lenderState,leaderReason,adate) values ('DOC-APP-7','app_l1','转他人','修改','请<b>二审</b>','2024-03-05 10:20:30')");
         site.Exec("insert into fileApp (fileno,approverId,state,lenderState,leaderReason,adate,from_id) values ('DOC-APP-7','app_l2','完成','修改','可以改','2024-03-06 10:20:30',@p0)", a);
         Browser b = site.Browser("admin");
         Page p = b.Get("myapp/checkLeaderWords.aspx?id=" + a + "&type=1");
         Assert.Equal("DOC-APP-7", p.Text("lbl_fileno"));
         Assert.Equal("审七", p.Text("lbl_fname"));
         Assert.Contains("转他人( 领导一 -> 领导二 )", p.Html);
+        Assert.Contains("请&lt;b&gt;二审&lt;/b&gt;", p.Html);
         Assert.Contains("2024/3/5 10:20:30", p.Html);
         Assert.Matches("领导二(?:(?!</table>).)*批准结果：</td><td>同意(?:(?!</table>).)*可以改", p.Html);
         Assert.Contains("------暂无数据------", b.Get("myapp/checkLeaderWords.aspx?id=" + a + "&type=2").Html);
-        int l = site.Insert("insert into lentFile (fileno,approverId,state,leaderReason,adate) values ('DOC-APP-7','app_l1','不同意','不借','2024-03-07 9:00:00')");
+        int l = site.Insert("insert into lentFile (fileno,approverId,state,leaderReason,adate) values ('DOC-APP-7','app_l1','不同意','不借<b>急</b>','2024-03-07 9:00:00')");
         p = b.Get("myapp/checkLeaderWord2.aspx?id=" + l);
         Assert.Equal("审七", p.Text("lbl_fname"));
         Assert.Matches("领导一(?:(?!</table>).)*2024/3/7 9:00:00(?:(?!</table>).)*不同意(?:(?!</table>).)*不借", p.Html);
+        Assert.Contains("不借&lt;b&gt;急&lt;/b&gt;", p.Html);
         site.Exec("insert into vtFile (fileno,fname) values ('DOC-APP-8','审八')");
         l = site.Insert("insert into lentFile (fileno,state) values ('DOC-APP-8','待批')");
         Assert.Contains("------暂无数据------", b.Get("myapp/checkLeaderWord2.aspx?id=" + l).Html);
@@ -172,5 +189,6 @@ public class AppTests
         Assert.Equal(200, b.Get("myapp/app.aspx").Status);
         Assert.Equal(200, b.Get("myapp/myApp.aspx").Status);
         Assert.Equal("E-42", b.Get("myapp/error.aspx?code=E-42").Text("Label1"));
+        Assert.Contains(">E&lt;42<", b.Get("myapp/error.aspx?code=" + Uri.EscapeDataString("E<42")).Html);
     }
 }

@@ -135,6 +135,7 @@ public class MailWorksTests
         int a = site.Insert("insert into lentFile (fileno,fname,lenderId,approverId,state,downloads,adate,del) values ('DOC-H7-L1','mw借阅甲','mw_l1','mw_lap','同意',1,@p0,0)", DateTime.Now);
         int w = site.Insert("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L2','mw借阅乙','mw_l1','待批',@p0,0)", DateTime.Now);
         site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L3','mw借阅丙','mw_l1','不同意',@p0,0)", DateTime.Now);
+        site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L4','mw借阅删','mw_l1','待批',@p0,1),('DOC-H7-L5','mw借阅转','mw_l1','转他人',@p0,0)", DateTime.Now);
         Browser b = site.Browser("mw_l1");
         Page p = b.Get("myWorks/lentFiles.aspx");
         foreach (string s in new[] { "mw借阅甲", "mw借阅乙", "mw借阅丙", "借阅审批人", "ssx(" + a + ",1)", "df(" + fid + " )" }) Assert.Contains(s, p.Html);
@@ -143,6 +144,12 @@ public class MailWorksTests
         p = b.PostBack(p, "DropDownList1", "", "DropDownList1", "待批");
         Assert.Contains("mw借阅乙", p.Html);
         Assert.DoesNotContain("mw借阅甲", p.Html);
+        Assert.DoesNotContain("mw借阅删", p.Html);
+        Assert.DoesNotContain("mw借阅甲", b.PostBack(p, "GridView1", "Page$1", "DropDownList1", "待批").Html);
+        string all = b.PostBack(p, "DropDownList1", "", "DropDownList1", "全部").Html;
+        Assert.Contains("mw借阅甲", all);
+        Assert.DoesNotContain("mw借阅删", all);
+        Assert.DoesNotContain("mw借阅转", all);
         p = b.Post(p, InRow(p, "mw借阅乙", "ImageButton2"), "DropDownList1", "待批");
         Assert.Contains("删除记录操作成功！", p.Html);
         Assert.DoesNotContain("mw借阅乙", p.Html);

@@ -176,7 +176,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
         if ( DropDownList1.SelectedValue == "全部" )
         {
 
-            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and lenderId=@lenderId order by id desc";
+            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and del=0 and (state != '转他人') and lenderId=@lenderId order by id desc";
 
             SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
             GridView1.DataBind();
@@ -186,7 +186,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
         if ( DropDownList1.SelectedValue == "同意" )
         {
 
-            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and state='同意'  and lenderId=@lenderId order by id desc";
+            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and state='同意' and del=0 and lenderId=@lenderId order by id desc";
             SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
             GridView1.DataBind();
 
@@ -194,7 +194,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
         if ( DropDownList1.SelectedValue == "待批" )
         {
 
-            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and (state='待批' )  and lenderId=@lenderId order by id desc";
+            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and (state='待批' ) and del=0 and lenderId=@lenderId order by id desc";
             SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
             GridView1.DataBind();
 
@@ -202,7 +202,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
         if ( DropDownList1.SelectedValue == "不同意" )
         {
 
-            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and state='不同意'  and lenderId=@lenderId order by id desc";
+            SqlDataSource1.SelectCommand = "select id,fileno,fname,state,adate,edate,leaderReason,approverid from lentFile where (edate is null or edate >'" + (DateTime.Now).Date + "') and state='不同意' and del=0 and lenderId=@lenderId order by id desc";
             SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
             GridView1.DataBind();
 
@@ -217,7 +217,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
     protected void GridView1_PageIndexChanging( object sender, GridViewPageEventArgs e )
     {
         GridView1.PageIndex = e.NewPageIndex;
-        grid1Bind();
+        NewMethod();
 
     }
 
@@ -256,7 +256,11 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
                 SqlCommand cmd = new SqlCommand( "delete from lentFile where id=@id and lenderId=@lenderId", con );
                 cmd.Parameters.AddWithValue( "@id", lentId );
                 cmd.Parameters.AddWithValue( "@lenderId", loginid );
-                cmd.ExecuteNonQuery();
+                if ( cmd.ExecuteNonQuery() == 0 )
+                {
+                    lblstate.Text = "删除记录操作失败！";
+                    return;
+                }
             }
             finally
             {

@@ -129,7 +129,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
         {
             lbl_state.Text = "删除记录操作失败!";
             SemaCount = false;
-            ts.Rollback();
+            if (ts != null) ts.Rollback();
         }
         finally
         {

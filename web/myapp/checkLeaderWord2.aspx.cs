@@ -66,7 +66,7 @@ public partial class myApp_checkLeaderWord2 : System.Web.UI.Page
                     str = str + "( " + LDBcon.comClassRetStr("select uname from vtuser where loginid='" + dr["approverid"].ToString().Trim() + "'", "uname") + " -> " + LDBcon.comClassRetStr("select uname from vtuser where loginid='" + frid + "'", "uname") + " ) ";
                 }
                 str = str + "</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>" + cap3 + "</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;";
-                str = str + dr["leaderReason"].ToString();
+                str = str + HttpUtility.HtmlEncode(dr["leaderReason"].ToString());
                 str = str + "</td></tr></table>";
             }
             dr.Close();

@@ -89,7 +89,7 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
                 
                 str=str+"</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>"
                     +str8+"</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;";
-                str=str+dr["leaderReason"].ToString();
+                str=str+HttpUtility.HtmlEncode(dr["leaderReason"].ToString());
                     
                 str=str+"</td></tr></table>";
             }

@@ -10,7 +10,7 @@ public partial class myApp_error : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-       Label1.Text=Request.QueryString["code"];
+       Label1.Text=HttpUtility.HtmlEncode(Request.QueryString["code"]);
 
     }
 }

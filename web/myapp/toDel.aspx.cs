@@ -27,7 +27,7 @@ public partial class myApp_toDel : System.Web.UI.Page
          if (!IsPostBack)
         {
 
-            if (Request.QueryString["id"].ToString() == "") return;
+            if (Convert.ToString(Request.QueryString["id"]) == "") return;
             if (LDBcon.comClassRetStr("select fileAdministrator from vttree where treeId=" + GetTreeId(), "fileAdministrator").ToLower() != userId.ToLower())
             {
                 Label2.Text = "提示：您不是该类别文件的管理员，不能执行此操作！";
@@ -47,6 +47,12 @@ public partial class myApp_toDel : System.Web.UI.Page
     }
     protected void grid1Bind()
     {
+        if (LDBcon.comClassRetStr("select fileAdministrator from vttree where treeId=" + GetTreeId(), "fileAdministrator").ToLower() != Session["loginid"].ToString().Trim().ToLower())
+        {
+            Label2.Text = "提示：您不是该类别文件的管理员，不能执行此操作！";
+            GridView1.Visible = false;
+            return;
+        }
         string sql = "SELECT [fname], [id], [fileno], [version], [filestate],[people],[cdate],delapprover FROM [vtFile] WHERE (([fileState] = '已归档文件') AND ([treeid] =" + GetTreeId() + "))  order by [id] desc";
         SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
         SqlDataSource1.SelectCommand = sql;

@@ -26,7 +26,7 @@ public partial class myApp_updateApp : System.Web.UI.Page
         loginid = Session["loginid"].ToString().Trim();
         if ( !IsPostBack )
         {
-            if ( Request.QueryString["id"].ToString().Trim() == "" )
+            if ( Convert.ToString( Request.QueryString["id"] ).Trim() == "" )
                 return;
             string id = Request.QueryString[ "id" ].ToString().Trim();
             int treeId;
@@ -43,6 +43,13 @@ public partial class myApp_updateApp : System.Web.UI.Page
 
     protected void grid1Bind()
     {
+        int treeId;
+        if (!int.TryParse(Request.QueryString["id"], out treeId) || LDBcon.comClassRetStr("select fileAdministrator from vttree where treeId=" + treeId, "fileAdministrator").ToLower() != Session["loginid"].ToString().Trim().ToLower())
+        {
+            Label2.Text = "提示：您不是该类别文件的管理员，不能执行此操作！";
+            GridView1.Visible = false;
+            return;
+        }
         string cmdstr = "SELECT [fileno], [fname], [id], [version], [filestate],[people],[cdate],updateapprover FROM [vtFile] WHERE (([fileState] = '已归档文件') AND ([treeid] = @treeid)) order by [id] desc";
         SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
         SqlDataSource1.SelectCommand = cmdstr;
@@ -200,7 +207,7 @@ public partial class myApp_updateApp : System.Web.UI.Page
         {
             chk_selected_id = GridView2.Rows[ i ].FindControl( "chk_selected_id" ) as CheckBox;
             upapprover = LDBcon.comClassRetStr("select updateapprover from vtfile where id=" + chk_selected_id.ValidationGroup, "updateapprover").Trim();
-            if (upapprover == "")
+            if (upapprover == "" && chk_selected_id.Checked)
             {
 
                 upapprover = LDBcon.comClassRetStr("select fileno from vtfile where id=" + chk_selected_id.ValidationGroup, "fileno").Trim();
