@@ -138,9 +138,12 @@ public class FrameTests
             Assert.Contains(">桌面</a>", p.Html);
             Assert.Contains("&#39;sel|0_0&#39;)\" style=\"text-decoration:none;\">我的电脑</a>", p.Html);
             string folder = Node(p, "0", "fr_desk");
+            Assert.EndsWith("/relogin.aspx", site.Browser().Get("showLocal.aspx").Location);
             p = b.PostBack(p, "TreeView1", "ec|0_0");   // 我的电脑 expanded: the drives' folders are added
             p = b.PostBack(p, "TreeView1", "ec|" + Node(p, "0_0", "/"));
             Node(p, "0_0_0", "tmp");
+            p = b.PostBack(b.PostBack(p, "TreeView1", "ec|0_0"), "TreeView1", "ec|0_0");   // collapsed and expanded again: added once
+            Assert.Single(Regex.Matches(p.Html, "&#39;sel\\|0_0_0_\\d+&#39;\\)\" style=\"text-decoration:none;\">tmp</a>"));
             p = b.PostBack(p, "TreeView1", "ec|" + folder);   // a folder expanded: its sub-folders are populated
             p = b.PostBack(p, "TreeView1", "sel|" + Node(p, folder, "fr_sub"));
             Assert.Contains("window.parent.returnValue='" + HttpUtility.UrlEncode(desk + "/fr_desk/fr_sub") + "'\r\nwindow.parent.close()", p.Html);

@@ -43,6 +43,7 @@ public class MailWorksTests
         Assert.Equal("(邮件用户9)", p.Input("TextBox1"));
         Assert.Contains("主题不能为空！", Send(b, p, "Button1", "TextBox3", "正文").Html);
         Assert.Contains("内容不能为空！", Send(b, p, "Button1", "TextBox2", "mw主题1").Html);
+        Assert.Contains("收件人不能为空！", Send(b, b.Get("mail/sendMail.aspx"), "Button1", "TextBox2", "mw主题1", "TextBox3", "正文").Html);
         Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from msg where senderId='mw_s0'")));
         p = Send(b, p, "Button1", "TextBox2", "mw主题1", "TextBox3", "正文一", "CheckBox1", "on");
         Assert.Contains("发送成功！", p.Html);
@@ -100,6 +101,11 @@ public class MailWorksTests
         p = b.Get("mail/checkMail.aspx?id=" + n + "&pg=1");
         Assert.DoesNotContain("没有附件", p.Html);
         Assert.Contains("没有附件", b.PostBack(p, Target(p, "LinkButton2"), "").Html);
+        // only the signed-in receiver sees the message and marks it read
+        int o = site.Insert("insert into msg (receiverId,senderId,topic,contents,cdate,reads) values ('mw_c2','mw_c1','mw他人','内容丙',@p0,0)", DateTime.Now);
+        Assert.DoesNotContain("内容丙", site.Browser("mw_c3").Get("mail/checkMail.aspx?id=" + o + "&pg=1").Html);
+        Assert.EndsWith("/relogin.aspx", site.Browser().Get("mail/checkMail.aspx?id=" + o + "&pg=1").Location);
+        Assert.False((bool)site.Scalar("select reads from msg where id=@p0", o));
     }
 
     [Fact]

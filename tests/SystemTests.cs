@@ -124,6 +124,14 @@ public class SystemTests
         Page p = site.Browser("h6_bk").Get(B);
         Assert.Equal("只有系统管理员才能备份系统数据！", p.Text("lbl_state"));
         Assert.Matches("name=\"btn_save\"[^>]*disabled", p.Html);
+        string root = site.Dir + "/h6no/";
+        Directory.CreateDirectory(root);
+        site.Exec("delete from b_data; insert into b_data (b_path,b_days,ftp_path,folder_path) values (@p0,1,@p1,@p2)", root, site.Web + "/ftpFiles/", site.Web + "/folderFiles/");
+        Browser b = site.Browser("h6_bk");
+        Assert.Equal("只有系统管理员才能备份系统数据！", b.Post(p, "btn_backup").Text("lbl_state"));
+        Assert.Empty(Directory.GetDirectories(root));
+        Assert.Equal("只有系统管理员才能备份系统数据！", b.Post(p, "btn_save", "txt_goalPath", site.Dir).Text("lbl_state"));
+        Assert.Equal(root, site.Scalar("select b_path from b_data"));
     }
 
     [Fact]
@@ -154,9 +162,8 @@ public class SystemTests
     {
         string root = site.Dir + "/h6bak/";
         DateTime d = DateTime.Now;
-        string today = d.Year + "-" + d.Month + "-" + d.Day, old = d.Day > 1 ? d.Year + "-" + d.Month + "-" + (d.Day - 1)
-            : (d.Month == 1 ? d.Year - 1 + "-12" : d.Year + "-" + (d.Month - 1)) + "-30";
-        foreach (string f in new[] { site.Web + "/folderFiles/h6bk/a.txt", site.Web + "/ftpFiles/h6bk/b.txt", root + "folder-" + old + "/x", root + "ftp-" + old + "/x" })
+        string today = d.ToString("yyyy-M-d"), old = d.AddDays(-1).ToString("yyyy-M-d");
+        foreach (string f in new[] { site.Web + "/folderFiles/h6bk/a.txt", site.Web + "/ftpFiles/h6bk/b.txt", root + "folder-" + old + "/x", root + "ftp-" + old + "/x", root + "database-" + old + "/x" })
         {
             Directory.CreateDirectory(Path.GetDirectoryName(f));
             File.WriteAllText(f, "h6");
@@ -168,6 +175,6 @@ public class SystemTests
         Assert.Equal("h6", File.ReadAllText(root + "folder-" + today + "/h6bk/a.txt"));
         Assert.Equal("h6", File.ReadAllText(root + "ftp-" + today + "/h6bk/b.txt"));
         Assert.StartsWith("SQLite format 3", File.ReadAllText(root + "database-" + today + "/vtonepdm_backup.mdf"));
-        Assert.False(Directory.Exists(root + "folder-" + old) || Directory.Exists(root + "ftp-" + old));
+        Assert.False(Directory.Exists(root + "folder-" + old) || Directory.Exists(root + "ftp-" + old) || Directory.Exists(root + "database-" + old));
     }
 }

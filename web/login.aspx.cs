@@ -149,7 +149,7 @@ public partial class log : System.Web.UI.Page
     /// <param name="e"></param>
     protected void btnSummit_Click(object sender, EventArgs e)
     {
-        string eTo = txt_email.Text.Trim();
+        string eTo = Convert.ToString(LDBcon.retValue("select email from emailAddr where loginid=@p0", "email", userloginid.Value.Trim())).Trim();//用户登记的邮箱
         if (eTo == "") { lbl_pwd_state.Text = "您没有设置个人email地址信息，不能进行密码恢复操作!"; return;}
 
         /*密码提示问题与答案是否匹配对*/

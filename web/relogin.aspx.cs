@@ -123,7 +123,7 @@ public partial class relogin : System.Web.UI.Page
         string eName = "维通文档管理系统邮件";
         string ePass = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "techPass");
         string eSmtp = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "smtp");
-        string eTo = txt_email.Text.Trim();
+        string eTo = Convert.ToString(LDBcon.retValue("select email from emailAddr where loginid=@p0", "email", userloginid.Value.Trim())).Trim();//用户登记的邮箱
         if (eTo == "") { lbl_pwd_state.Text = "您没有设置个人email地址信息，不能进行密码恢复操作!"; return;}
 
         if (isRight)

@@ -20,6 +20,11 @@ public partial class showLocal : System.Web.UI.Page
     public string destinePath;
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["loginid"] == null)
+        {
+            Response.Redirect("relogin.aspx");
+            return;
+        }
         if (!(IsPostBack))
         {
             nd = new TreeNode("桌面", "0", "");
@@ -84,7 +89,7 @@ public partial class showLocal : System.Web.UI.Page
             {
                 if (drv.DriveType != DriveTypeConst.Removable)
                 {
-                    if (drv.IsReady)
+                    if (drv.IsReady && TreeView1.Nodes[0].ChildNodes[0].ChildNodes[i].ChildNodes.Count == 0)//已展开过的不再添加
                     {
                         fldrs = drv.RootFolder.SubFolders;
 

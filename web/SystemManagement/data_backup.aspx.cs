@@ -88,6 +88,12 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
         {
             str_loginid = Session["loginID"].ToString().Trim();
         }
+        //只有系统管理员才能保存设置
+        if (Convert.ToString(LDBcon.retValue("select vtrole.rolename from vtrole, vtuser where vtuser.loginid=@p0 and vtuser.roleid=vtrole.roleid ", "rolename", str_loginid)).Trim().ToLower() != "db_owner")
+        {
+            lbl_state.Text = "只有系统管理员才能备份系统数据！";
+            return;
+        }
         if (txt_goalPath.Text.Trim() == "")
         {
             lbl_state.Text = "提示：备份文件根目录不能为空！";
@@ -140,6 +146,17 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
     }
     protected void btn_backup_Click(object sender, EventArgs e)
     {
+        if (Session["loginID"] == null)
+        {
+            Response.Redirect("../relogin.aspx");
+            return;
+        }
+        //只有系统管理员才能备份
+        if (Convert.ToString(LDBcon.retValue("select vtrole.rolename from vtrole, vtuser where vtuser.loginid=@p0 and vtuser.roleid=vtrole.roleid ", "rolename", Session["loginID"].ToString().Trim())).Trim().ToLower() != "db_owner")
+        {
+            lbl_state.Text = "只有系统管理员才能备份系统数据！";
+            return;
+        }
         string ftpPath = "";
         string foldPath = "";
         int b_days = 0;
@@ -206,6 +223,10 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
                     if (Directory.Exists(goalPath + "ftp-" + day_delete))
                     {
                         Directory.Delete(goalPath + "ftp-" + day_delete, true);
+                    }
+                    if (Directory.Exists(goalPath + "database-" + day_delete))
+                    {
+                        Directory.Delete(goalPath + "database-" + day_delete, true);
                     }
 
                     lbl_state.Text = "提示：手工备份数据成功！";
@@ -281,18 +302,18 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
                 month = 12;
                 year--;
             }
-            day = 30 - (days_ago - day);
+            day = DateTime.DaysInMonth(year, month) - (days_ago - day);
         }
         else
             if (day == days_ago)
             {
-                day = 30;
                 month--;
                 if (month == 0)
                 {
                     month = 12;
                     year--;
                 }
+                day = DateTime.DaysInMonth(year, month);
             }
             else if (day > days_ago)
             {

@@ -7,7 +7,9 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <asp:SqlDataSource ID="SqlDataSource2" runat="server" />
+        <asp:SqlDataSource ID="SqlDataSource2" runat="server">
+            <SelectParameters><asp:SessionParameter Name="receiverId" SessionField="loginID" /></SelectParameters>
+        </asp:SqlDataSource>
         <asp:DetailsView ID="DetailsView1" runat="server" DataSourceID="SqlDataSource2" AutoGenerateRows="False">
             <Fields>
                 <asp:TemplateField HeaderText="编号">

@@ -12,12 +12,16 @@ public partial class mail_checkMail : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-
+        if (Session["loginID"] == null)
+        {
+            Response.Redirect("../relogin.aspx");
+            return;
+        }
         if (!IsPostBack)
         {
-
+            //只查看、标记收件人为当前用户的邮件
             string id = SqlId(Request.QueryString["id"]);
-            string reads = LDBcon.comClassRetStr("select reads from msg where id =" + id + " and reads=0", "reads");
+            string reads = Convert.ToString(LDBcon.retValue("select reads from msg where id =" + id + " and reads=0 and receiverId=@p0", "reads", Session["loginID"].ToString()));
 
             if (reads != "")
             {
@@ -63,7 +67,7 @@ public partial class mail_checkMail : System.Web.UI.Page
     protected void gridBind()
     {
         string ss = "SELECT [id], [attId], [topic], [contents], [cdate], [reads], [urgent], [senderId] FROM [msg] WHERE ([id] ="
-                  + SqlId(Request.QueryString["id"]) + ") ORDER BY [id] DESC";
+                  + SqlId(Request.QueryString["id"]) + " AND [receiverId] = @receiverId) ORDER BY [id] DESC";
         SqlDataSource2.ConnectionString = LDBcon.getSqlConstr();
         SqlDataSource2.SelectCommand = ss;
         DetailsView1.DataBind();

@@ -40,7 +40,7 @@ public partial class SystemManagement_Default : System.Web.UI.Page
     {
         if (Session["loginid"] == null)
         {
-            Response.Write("../relogin.aspx");
+            Response.Redirect("../relogin.aspx");
             return;
         }
         string loginid = Session["loginid"].ToString();
@@ -53,6 +53,12 @@ public partial class SystemManagement_Default : System.Web.UI.Page
         if (TextBox3.Text.Trim() == "")
         {
             Label2.Text = "内容不能为空！";
+            Label2.Visible = true;
+            return;
+        }
+        if ((ViewState["uid"] as List<string>).Count == 0)
+        {
+            Label2.Text = "收件人不能为空！";
             Label2.Visible = true;
             return;
         }
@@ -88,6 +94,11 @@ public partial class SystemManagement_Default : System.Web.UI.Page
                         }
                     }
                 }
+                else//附件未存入，不发送
+                {
+                    Label2.Text = "发送失败！";
+                    return;
+                }
             }
             else//没有附件，直接发邮件
             {
@@ -112,6 +123,7 @@ public partial class SystemManagement_Default : System.Web.UI.Page
         catch (Exception)
         {
             Label2.Text = "发送失败！";
+            return;//保留已填写的内容
         }
 
         ViewState["uid"] = new List<string>();

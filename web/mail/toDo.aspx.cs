@@ -182,7 +182,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
 
         if (Session["loginid"] == null)
         {
-            Response.Write("../relogin.aspx");
+            Response.Redirect("../relogin.aspx");
             return;
         }
         string loginid = Session["loginid"].ToString();
@@ -201,6 +201,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
         DataSet Ds = new DataSet();
         //把数据适配器中的数据填充到数据集中
         Adapter.Fill(Ds, "t1");
+        Con.Close();
         GridView1.DataSource = Ds.Tables["t1"];
         GridView1.DataBind();
     }
@@ -208,7 +209,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
     {
         if (Session["loginid"] == null)
         {
-            Response.Write("../relogin.aspx");
+            Response.Redirect("../relogin.aspx");
             return;
         }
         string loginid = Session["loginid"].ToString();
@@ -228,6 +229,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
         DataSet Ds = new DataSet();
         //把数据适配器中的数据填充到数据集中
         Adapter.Fill(Ds, "t1");
+        Con.Close();
         GridView1.DataSource = Ds.Tables["t1"];
         GridView1.DataBind();
     }
