@@ -170,15 +170,15 @@ public class MailWorksTests
         int f = site.Insert("insert into vtfile (fileno,fname,fileState,loginid) values ('DOC-H7-O1','mw意见文件','审批未通过','mw_o0')");
         int none = site.Insert("insert into vtfile (fileno,fname) values ('DOC-H7-O2','mw无意见')");
         string back = "insert into toApproveFile (fileno,leaderid,state,leaderword,cdate) values ('DOC-H7-O1',@p0,@p1,@p2,@p3)";
-        site.Exec(back, "mw_o1", "审核退回 ", "mw请补图表", DateTime.Now);
+        site.Exec(back, "mw_o1", "审核退回 ", "mw请补<b>图表</b>", DateTime.Now);
         site.Exec(back, "mw_o2", "批准退回 ", "mw请加签字", DateTime.Now);
         Browser b = site.Browser("mw_o0");
         Assert.Contains("window.open('checkApproveWords.aspx?id=' + id + '&type=' + t", b.Get("myWorks/notApproved.aspx").Html);
         Page check = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=1"), approve = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=2");
         Assert.Equal("DOC-H7-O1|mw意见文件", check.Text("lbl_fileno") + "|" + check.Text("lbl_fname"));
-        Assert.Matches("审核人：</td><td >意见审核者.*审核结果：</td><td>审核退回</td>.*审核意见：.*mw请补图表", check.Html);
+        Assert.Matches("审核人：</td><td >意见审核者.*审核结果：</td><td>审核退回</td>.*审核意见：.*mw请补&lt;b&gt;图表&lt;/b&gt;", check.Html);
         Assert.Matches("批准人：</td><td >意见批准者.*批准结果：</td><td>批准退回</td>.*批准意见：.*mw请加签字", approve.Html);
-        Assert.False(check.Html.Contains("mw请加签字") || approve.Html.Contains("mw请补图表"));
+        Assert.False(check.Html.Contains("mw请加签字") || approve.Html.Contains("mw请补"));
         Assert.Contains("------暂无数据------", b.Get("myWorks/checkApproveWords.aspx?id=" + none + "&type=1").Html);
     }
 

@@ -41,7 +41,7 @@ public partial class myWorks_checkApproveWords : System.Web.UI.Page
                 str = str + " <table  cellpadding='0' cellspacing='0' style='width: 600px'><tr><td style='width: 86px;'>" + str1 + "人：</td><td >" + dr["uname"].ToString() +
                     "</td></tr><tr><td style='width: 86px; '>" + str1 + "日期：</td><td> " + dr["cdate"].ToString() +
                     " </td></tr><tr><td style='width: 86px; '>" + str1 + "结果：</td><td>" + dr["state"].ToString().Trim() +
-                    "</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>" + str1 + "意见：</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;" + dr["leaderword"].ToString() +
+                    "</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>" + str1 + "意见：</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;" + HttpUtility.HtmlEncode(dr["leaderword"].ToString()) +
                     "</td></tr></table>";
             }
             dr.Close();
