@@ -27,7 +27,7 @@ public partial class myApp_toDel : System.Web.UI.Page
          if (!IsPostBack)
         {
 
-            if (Convert.ToString(Request.QueryString["id"]) == "") return;
+            if ((Request.QueryString["id"] ?? "") == "") return;
             if (LDBcon.comClassRetStr("select fileAdministrator from vttree where treeId=" + GetTreeId(), "fileAdministrator").ToLower() != userId.ToLower())
             {
                 Label2.Text = "提示：您不是该类别文件的管理员，不能执行此操作！";

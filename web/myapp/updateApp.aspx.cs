@@ -26,7 +26,7 @@ public partial class myApp_updateApp : System.Web.UI.Page
         loginid = Session["loginid"].ToString().Trim();
         if ( !IsPostBack )
         {
-            if ( Convert.ToString( Request.QueryString["id"] ).Trim() == "" )
+            if ( ( Request.QueryString["id"] ?? "" ).Trim() == "" )
                 return;
             string id = Request.QueryString[ "id" ].ToString().Trim();
             int treeId;
