@@ -89,7 +89,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
             str_loginid = Session["loginID"].ToString().Trim();
         }
         //只有系统管理员才能保存设置
-        if (Convert.ToString(LDBcon.retValue("select vtrole.rolename from vtrole, vtuser where vtuser.loginid=@p0 and vtuser.roleid=vtrole.roleid ", "rolename", str_loginid)).Trim().ToLower() != "db_owner")
+        if (!isSysAdmin(str_loginid))
         {
             lbl_state.Text = "只有系统管理员才能备份系统数据！";
             return;
@@ -152,7 +152,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
             return;
         }
         //只有系统管理员才能备份
-        if (Convert.ToString(LDBcon.retValue("select vtrole.rolename from vtrole, vtuser where vtuser.loginid=@p0 and vtuser.roleid=vtrole.roleid ", "rolename", Session["loginID"].ToString().Trim())).Trim().ToLower() != "db_owner")
+        if (!isSysAdmin(Session["loginID"].ToString().Trim()))
         {
             lbl_state.Text = "只有系统管理员才能备份系统数据！";
             return;
@@ -284,6 +284,11 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
         DateTime currentTime = DateTime.Now;
         DateTime currentDate = currentTime.Date;
         return currentDate.ToString("yyyy-M-d");
+    }
+    //系统管理员（db_owner 角色）才能备份和保存设置
+    private static bool isSysAdmin(string loginid)
+    {
+        return Convert.ToString(LDBcon.retValue("select vtrole.rolename from vtrole, vtuser where vtuser.loginid=@p0 and vtuser.roleid=vtrole.roleid ", "rolename", loginid)).Trim().ToLower() == "db_owner";
     }
     private string getToDeleteDay(int days_ago)
     {
