@@ -204,8 +204,6 @@ public partial class Document_CreateFile : System.Web.UI.Page
             lblState.Text = "文件状态错误或没有修改权限";
             return;
         }
-        string roleid = "";
-        roleid = LDBcon.comClassRetStr("select roleid from vtuser where loginid='" + loginid + "'", "roleid");
         string fstate = "";
 
 
@@ -235,7 +233,6 @@ public partial class Document_CreateFile : System.Web.UI.Page
 
             strwayy = LDBcon.comClassRetStr("select saveWay from vtfile where fileno='" + sqlSafe(mytext.Value) + "'", "saveWay").Trim().ToLower();
             treeid = LDBcon.comClassRetStr("select treeid from vtfile where fileno='" + sqlSafe(mytext.Value) + "'", "treeid");
-            LDBcon.comClassRetStr("select ftppath from vtfile where fileno='" + sqlSafe(mytext.Value) + "'", "ftppath");
 
 
             fstate = dpdfilestate.SelectedItem.Text;
@@ -362,7 +359,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
                     ftppath = folderpath + "/" + fnamee;
                     path1 = sqlSafe("/" + fnamee);
                     Stream stream1 = File1.PostedFile.InputStream;
-                    bytess = (long)Convert.ToDouble(stream1.Length);
+                    bytess = stream1.Length;
                     CryptoHelp.uploadfile(ftppath, stream1);
                     if (stream1 != null)
                     {
@@ -403,7 +400,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 Stream stream1 = File1.PostedFile.InputStream;
                 if (!chk_nofile.Checked)
                 {
-                    bytess = (long)Convert.ToDouble(stream1.Length);
+                    bytess = stream1.Length;
                 }
                 if (txtD1.Value.Trim() != "" && txtD2.Value.Trim() != "")
                 {
@@ -552,24 +549,24 @@ public partial class Document_CreateFile : System.Web.UI.Page
     /// 送消息到审核人
     /// </summary>
     /// <param name="logid"></param>
-    protected void sendMsgToChecker(string logid, string mr)
+    protected void sendMsgToChecker(string logid, string fstate)
     {
 
         
-        if (mr == "待审核文件")
+        if (fstate == "待审核文件")
         {
        
 
             this.sendMsg(logid, txt_checker.Text.Trim(), "待审核文件");
   
         }
-        else if (mr == "待批准文件")
+        else if (fstate == "待批准文件")
         {
        
             this.sendMsg(logid, txt_approver.Text.Trim(), "待批准文件");
        
         }
-        else if (mr == "待发送文件")
+        else if (fstate == "待发送文件")
         {
             email.sendSystemMsg(dpdsend.SelectedValue.Trim(), logid, "文件发送通知", "文件：" + mytext.Value + "已经创建成功，请您尽快发送。", DateTime.Now, 1);
             if (chk_email.Checked)
@@ -1066,27 +1063,27 @@ public partial class Document_CreateFile : System.Web.UI.Page
     protected string removeOneLoginid(string mother, string sun, char tag)
     {
         string[] myarr = mother.Split(tag);
-        string tmpport = "";
+        string userlist = "";
         string loginid = "";
 
 
 
-        foreach (string fname in myarr)
+        foreach (string tmpname in myarr)
         {
-            if (fname.Trim() == "")
+            if (tmpname.Trim() == "")
             {
                 continue;
             }
-            loginid = LDBcon.comClassRetStr("select loginid from vtUser where uname='" + sqlSafe(fname.Trim()) + "'", "loginid");
+            loginid = LDBcon.comClassRetStr("select loginid from vtUser where uname='" + sqlSafe(tmpname.Trim()) + "'", "loginid");
 
 
 
             if (loginid != sun)
             {
-                tmpport = fname + ";" + tmpport;
+                userlist = tmpname + ";" + userlist;
             }
         }
-        return tmpport;
+        return userlist;
 
     }
 

@@ -26,8 +26,8 @@ public partial class Document_OperationDocuments : System.Web.UI.Page
                     // Single quotes are doubled so the login id stays inside the SQL string
                     // literal.
                     int roleid = LDBcon.comClassRetInt("select roleid from vtUser where loginid='" + tree_loginid.Replace("'", "''") + "'", "RoleID");
-                    string xmlstring = LDBconTow.getstring(roleid, tree_loginid);
-                    LDBcon.get2(TreeView1, xmlstring, "K0", "doclist.aspx", "homeRight");
+                    string treeSql = LDBconTow.getstring(roleid, tree_loginid);
+                    LDBcon.get2(TreeView1, treeSql, "K0", "doclist.aspx", "homeRight");
                 }
                 catch
                 {

@@ -157,7 +157,7 @@ public partial class Document_addFileAtt : System.Web.UI.Page
                         // catch overwrites that text with the error message.
                         transaction.Commit();
                     }
-                    catch (Exception ee)
+                    catch (Exception)
                     {
                         transaction.Rollback();
                         Label3.Text = "操作结果：添加文件附件出错！";

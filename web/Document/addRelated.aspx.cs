@@ -52,8 +52,8 @@ public partial class Document_addRelated : System.Web.UI.Page
                 }
                 // The tree of related candidates is built from the read filter for this role,
                 // rooted at "K0", with the current fileno passed in.
-                string styleSql = LDBconTow.getstring_reads(thisUserRoleId);
-                LDBcon.getRelated(TreeView1, styleSql, "K0", "", Request.QueryString["fileno"].Trim());
+                string treeSql = LDBconTow.getstring_reads(thisUserRoleId);
+                LDBcon.getRelated(TreeView1, treeSql, "K0", "", Request.QueryString["fileno"].Trim());
             }
             catch
             {

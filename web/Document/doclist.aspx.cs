@@ -28,7 +28,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
             string id = "";
             if (Request.QueryString["id"] != null)
             {
-                id = Request.QueryString["id"].ToString().Trim();                
+                id = Request.QueryString["id"].Trim();                
             }
             //将查询panel隐藏
             Panel1.Visible = false;
@@ -64,7 +64,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
             }
             else
             {
-                if (!document.checkRight(login, "vtRole", "filemove") &&sysdbownerrole.ToLower()!="db_owner")
+                if (!document.checkRight(login, "vtRole", "filemove") &&sysdbownerrole!="db_owner")
                 {
                     img_filemove.Enabled = false;
                     img_filemove.ToolTip = "您没有操作权限";
@@ -88,7 +88,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
             else
             {
 
-                if (!document.checkFileRight(login, System.Convert.ToInt32(id), "adds") && sysdbownerrole.ToLower() != "db_owner")
+                if (!document.checkFileRight(login, System.Convert.ToInt32(id), "adds") && sysdbownerrole != "db_owner")
                 {
                     img_addfile.ToolTip = "您没有添加权限";
                     img_addfile.Enabled = false;
@@ -168,7 +168,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
     {
         if (Request["id"] != null)
         {
-            return Request.QueryString["id"].ToString().Trim();
+            return Request.QueryString["id"].Trim();
         }
         return "";
     }
@@ -236,7 +236,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
          * 2、根据文件权限向文件添加noRightFile的文档排除
          */
         //单文件权限是否开启
-        string isSinFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath),"singleFileRight").ToString().Trim();
+        string isSinFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath),"singleFileRight").Trim();
 
         //角色配置文件权限读取
         try
@@ -284,7 +284,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         }
         string loginid = Session["loginid"].ToString();
         string treeid = sqlNumber(Request.QueryString["id"].Trim());
-        string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").ToString().Trim();
+        string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").Trim();
         //获取是否存在拆分后的类别
         bool RT = LDBcon.checkexit("select totreeid from totree ");
         //判断登录账户是否是系统管理员
@@ -571,10 +571,9 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
             string id = ((Label)e.Item.FindControl("lbl_id")).Text;
             try
             {
-                string fileno = LDBcon.comClassRetStr("select fileno from vtfile where id=" + id, "fileno");
                 filestate = LDBcon.comClassRetStr("select filestate from vtfile where id=" + id, "filestate");
                 roleid = LDBcon.comClassRetInt("select roleid from vtUser where loginid='" + login + "'", "RoleID");
-                treeid = sqlNumber(Request.QueryString["id"].ToString().Trim());
+                treeid = sqlNumber(Request.QueryString["id"].Trim());
                 B = LDBcon.checkexit("select deletes from vtfile_power where roleid=" + roleid + " and treeid=" + treeid + " and deletes=1");
                 if (B)
                 {
@@ -622,10 +621,10 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         string fileno = LDBcon.comClassRetStr("select fileno from vtfile where id=" + id, "fileno");
         string treeid = LDBcon.comClassRetStr("select treeid from vtfile where id=" + id, "treeid");
         //删除ftp上的文件（明确是ftp保存的情况下删除ftp文件）
-        string ft = LDBcon.comClassRetStr("select saveWay from vtfile where id=" + id, "saveWay").ToLower();
+        string saveWay = LDBcon.comClassRetStr("select saveWay from vtfile where id=" + id, "saveWay").ToLower();
         try
         {
-            if (ft == "ftp")
+            if (saveWay == "ftp")
             {
                 sqlstr = sysftp.getFtpPath_fromFileid(id);
                 
@@ -636,7 +635,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
                 //删除其他文件中的文件及其残留
                 commons.deleteFile_oldVersion(id);
             }
-            else if (ft == "folder")
+            else if (saveWay == "folder")
             {
                 sqlstr = sysftp.getFolderFtpPath(id);
                 if (sqlstr != "")
@@ -654,7 +653,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         ///删除vtfile主文件里独有的数据及相应的文件
         try
         {
-            if (ft == "ftp")
+            if (saveWay == "ftp")
             {
                 sqlstr = "delete from vtfile where id=" + id;
                 LDBcon.executeQry(sqlstr);
@@ -662,14 +661,14 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
 
                 XJone.insertvtLog(LDBcon.comClassRetStr("select uname from vtuser where loginid='" + loginid + "'", "uname"), "删除记录：文件编号为 " + fileno + "的文件记录", "数据删除操作", DateTime.Now);
             }
-            else if (ft == "database")
+            else if (saveWay == "database")
             {
                 sqlstr = "delete from vtfile where id=" + id;
                 LDBcon.executeQry(sqlstr);
                 commons.deleteAll_other(fileno);
                 XJone.insertvtLog(LDBcon.comClassRetStr("select uname from vtuser where loginid='" + loginid + "'", "uname"), "删除记录：文件编号为 " + fileno + "的文件记录", "数据删除操作", DateTime.Now);
             }
-            else if (ft == "folder")
+            else if (saveWay == "folder")
             {
                 sqlstr = "delete from vtfile where id=" + id;
                 LDBcon.executeQry(sqlstr);
@@ -720,14 +719,14 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         Label7.Text ="查询结果";
         lbl_state.Text = "";
 
-        string keyword = txtKeyword.Text.ToString().Trim().ToLower();
+        string keyword = txtKeyword.Text.Trim().ToLower();
         if (keyword == "")
         {
             txtKeyword.Focus();
             return;
         
         }
-        string dpdkeyword = dpdKeywords.SelectedValue.ToString().Trim();
+        string dpdkeyword = dpdKeywords.SelectedValue.Trim();
         if (dpdkeyword == "")
         {
             dpdKeywords.Focus();
@@ -771,8 +770,8 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
                 keyword = "folder";
             }
         }
-        string t1 = txtD1.Value.ToString().Trim();
-        string t2 = txtD2.Value.ToString().Trim();
+        string t1 = txtD1.Value.Trim();
+        string t2 = txtD2.Value.Trim();
         //按最新更新时间查询
         if (Radio2.Checked)
         {
@@ -852,7 +851,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         keyword = sqlText(keyword);
             
             //记录单文件权限配置情况
-            string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").ToString().Trim();
+            string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").Trim();
             //获取该账户的权限
             int roleid = LDBcon.comClassRetInt("select roleid from vtuser where loginid='" + loginid + "'", "roleid");
             //判断登录账户是否是系统管理员
@@ -961,7 +960,7 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
         endDate = sqlText(endDate);
 
         //记录单文件权限配置情况
-        string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").ToString().Trim();
+        string singleFileRight = vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "singleFileRight").Trim();
         //获取该账户的权限
         int roleid = LDBcon.comClassRetInt("select roleid from vtuser where loginid='" + loginid + "'", "roleid");
         //判断登录账户是否是系统管理员
@@ -1086,9 +1085,8 @@ public partial class docList : System.Web.UI.Page ,System.Web.SessionState.IRequ
     {
         if (Request["id"] != null)
         {
-            string id = sqlNumber(Request["id"].ToString());
-            string treename = LDBcon.comClassRetStr("select treename from vttree where treeid=" + id, "treename");
-            return treename;
+            string id = sqlNumber(Request["id"]);
+            return LDBcon.comClassRetStr("select treename from vttree where treeid=" + id, "treename");
         }
         return "最新文件";
     }

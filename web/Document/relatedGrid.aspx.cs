@@ -46,10 +46,10 @@ public partial class Document_relatedGrid : System.Web.UI.Page
 
                 // Only archived documents of the category in the query string are listed, newest
                 // first.
-                string sqlUser = "SELECT [fileno] as 文件编号, [fname] as 文件名称, [treeid] as 类别编号, [sector] as 编制部门, [people] as 编制人, [version] as 版本号, [cdate] as 编制日期 FROM [vtFile] WHERE (([fileState]='已归档文件') and ([treeid] ='"
-                    + sqlEscape(Request["treeid"].ToString()) + "')) ORDER BY [cdate] DESC";
+                string sqlFiles = "SELECT [fileno] as 文件编号, [fname] as 文件名称, [treeid] as 类别编号, [sector] as 编制部门, [people] as 编制人, [version] as 版本号, [cdate] as 编制日期 FROM [vtFile] WHERE (([fileState]='已归档文件') and ([treeid] ='"
+                    + sqlEscape(Request["treeid"]) + "')) ORDER BY [cdate] DESC";
                 SqlDataSource1.ConnectionString = LDBcon.getSqlConstr();
-                SqlDataSource1.SelectCommand = sqlUser;
+                SqlDataSource1.SelectCommand = sqlFiles;
                 GridView1.DataBind();
             }
         }
@@ -161,7 +161,6 @@ public partial class Document_relatedGrid : System.Web.UI.Page
             lblState.Text = "操作状态提示：您没有选中文件";
             return;
         }
-        string rowsCount = GridView1.Rows.Count.ToString();
 
 
         string sql_headPart = "insert into related (fileno,fname, rfileno,rfname,adder,cdate) values ('"

@@ -13,16 +13,16 @@ public partial class Document_selectFileFolder : System.Web.UI.Page
     {
         // Set when the session has expired, so the tree is not loaded after the close script is
         // written; Response.Write does not end the request.
-        bool temp = false;
+        bool sessionExpired = false;
         if (Session["loginid"] == null)
         {
             commons.MsgBox("您的会话已经过期,请重新登录!");
-            temp = true;
+            sessionExpired = true;
             Response.Write("<script>");
             Response.Write("window.close();");
             Response.Write("</script>");
         }
-        if (!IsPostBack && !temp)
+        if (!IsPostBack && !sessionExpired)
         {
             // Convert.ToInt32 below throws if the role value is not numeric.
             string roleid = commons.getUserInfo(((string)Session["LoginID"]).Trim(), "RoleID");

@@ -48,10 +48,10 @@ public partial class Document_updateVer : System.Web.UI.Page
     
     protected void gettext()
     {
-        string ctype="";
+        string loginid="";
         if(Session["loginid"]!=null)
         {
-            ctype=Session["loginid"].ToString();
+            loginid=Session["loginid"].ToString();
         }
         else
         {
@@ -62,7 +62,7 @@ public partial class Document_updateVer : System.Web.UI.Page
             return ;
         }
         string fno=LDBcon.comClassRetStr("select fileno from fileApp where id="+safeId(Request.QueryString["id"]),"fileno");
-        LDBconTow.dropdownlistBind(DropDownList1,"uname","loginid",ctype,"select  uname,loginid from vtuser where state=1 ");
+        LDBconTow.dropdownlistBind(DropDownList1,"uname","loginid",loginid,"select  uname,loginid from vtuser where state=1 ");
 
         SqlConnection con=LDBcon.getcon();
         SqlCommand cmd=new SqlCommand("select ftype,fname,version,saveway,fileno,treeid from vtfile where fileno='"+fno+"'",con);
@@ -114,10 +114,10 @@ public partial class Document_updateVer : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        string ctype="";
+        string loginid="";
         if(Session["loginid"]!=null)
         {
-            ctype=Session["loginid"].ToString();
+            loginid=Session["loginid"].ToString();
         }
         else
         {
@@ -127,7 +127,7 @@ public partial class Document_updateVer : System.Web.UI.Page
             Response.Write("</script>");
             return;
         }
-        if(LDBcon.comClassRetStr("select lenderid from fileapp where id="+safeId(Request.QueryString["id"]),"lenderid").Trim()!=ctype.Trim())
+        if(LDBcon.comClassRetStr("select lenderid from fileapp where id="+safeId(Request.QueryString["id"]),"lenderid").Trim()!=loginid.Trim())
         {
             Label1.Text="提示：您没有文件修改权限!";
             Label1.Visible=true;
@@ -180,8 +180,8 @@ public partial class Document_updateVer : System.Web.UI.Page
             theFState="已归档文件";
         }
         
-        string tmfname="";string fpath="";string tmffname="";string ftppath="";
-        string fcontList="";string treepath="";string theNewVer="";string btytes="";
+        string tmfname="";string fpath="";string oldFtpPath="";string ftppath="";
+        string ftpTreePath="";string treepath="";string theNewVer="";string oldBytes="";
         string theSaveWay="";string thePeople="";string theChecker="",theApprover="";string theFType="",theTreeid="";
         SqlConnection con=LDBcon.getcon();
         SqlCommand cmd=new SqlCommand("select checker,approver, ftype,bytes,fname,ffname,version,people,ftppath,fpath,saveway,fileno,treeid from vtfile where fileno='"+fileno+"'",con);
@@ -197,16 +197,16 @@ public partial class Document_updateVer : System.Web.UI.Page
                 theApprover=dr["approver"].ToString().Trim();
                 tmfname=dr["ffname"].ToString().Trim();
                 thePeople=dr["people"].ToString().Trim();
-                btytes=dr["bytes"].ToString().Trim();
+                oldBytes=dr["bytes"].ToString().Trim();
                 theSaveWay=dr["saveWay"].ToString().Trim().ToLower();
                 theFType=dr["ftype"].ToString().Trim().ToLower();
                 theTreeid=dr["treeid"].ToString().Trim();
                 if(theSaveWay=="ftp")
                 {
-                    tmffname=dr["ftppath"].ToString();
+                    oldFtpPath=dr["ftppath"].ToString();
                     if(theTreeid!="")
                     {
-                        fcontList=LDBcon.getTotalPath(dr["treeid"].ToString(),"ftp");
+                        ftpTreePath=LDBcon.getTotalPath(dr["treeid"].ToString(),"ftp");
                     }
                 }
                 else if(theSaveWay=="folder")
@@ -250,7 +250,7 @@ public partial class Document_updateVer : System.Web.UI.Page
             
             if(theSaveWay=="ftp")
             {
-                CryptoHelp.uploadfile(sysftp.addftpTail(fcontList)+filename,File1.PostedFile.InputStream);
+                CryptoHelp.uploadfile(sysftp.addftpTail(ftpTreePath)+filename,File1.PostedFile.InputStream);
             }
             else if(theSaveWay=="database")
             {
@@ -267,7 +267,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                     }
                     dr.Close();
                     sqlstr="insert into oldversion (bytes, ftype,fileno,fname,ffname,version,cdate,udate,people,people2,memo,saveWay,fcontents) values ('";
-                    sqlstr+=btytes+"','";
+                    sqlstr+=oldBytes+"','";
                     sqlstr+=escapeSql(theFType)+"','";
                     sqlstr+=fileno+"','";
                     sqlstr+=escapeSql(oldname)+"','";
@@ -276,7 +276,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=thePeople+"','";
-                    sqlstr+=ctype+"','";
+                    sqlstr+=loginid+"','";
                     sqlstr+=escapeSql(TxtMemo.Text.Trim())+"','database',@fcontents)";
                     cmd=new SqlCommand(sqlstr,conn,Mytrans);
                     cmd.CommandType=CommandType.Text;
@@ -285,9 +285,8 @@ public partial class Document_updateVer : System.Web.UI.Page
                     cmd.ExecuteNonQuery();
                 }
 
-                Stream filebytes_=File1.PostedFile.InputStream;
                 Fileupload.insertFileToSqlBl("update vtFile set fcontents=@content where fileno='"+fileno.Trim()+"'","@content",
-                                             CryptoHelp.getStreamBytes(filebytes_),conn,Mytrans);
+                                             CryptoHelp.getStreamBytes(File1.PostedFile.InputStream),conn,Mytrans);
             }
             else if(theSaveWay=="folder")
             {
@@ -304,7 +303,7 @@ public partial class Document_updateVer : System.Web.UI.Page
             {
                 if(theSaveWay=="ftp")
                 {
-                    ftppath=tmffname;
+                    ftppath=oldFtpPath;
                     sqlstr="insert into oldversion (fileno,fname,ffname,version,ftppath,cdate,udate,people,people2,memo,saveWay,ftype,bytes) values ('";
                     sqlstr+=fileno+"','";
                     sqlstr+=escapeSql(oldname)+"','";
@@ -314,10 +313,10 @@ public partial class Document_updateVer : System.Web.UI.Page
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=thePeople+"','";
-                    sqlstr+=ctype+"','";
+                    sqlstr+=loginid+"','";
                     sqlstr+=escapeSql(TxtMemo.Text.Trim())+"','ftp','";
                     sqlstr+=escapeSql(theFType)+"','";
-                    sqlstr+=btytes+"')";
+                    sqlstr+=oldBytes+"')";
                     cmd=new SqlCommand(sqlstr,conn,Mytrans);
                     cmd.CommandType=CommandType.Text;
                     cmd.ExecuteNonQuery();
@@ -326,7 +325,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                 {
                     ftppath=fpath;
                     sqlstr="insert into oldversion (bytes,fileno,fname,ffname,version,fpath,cdate,udate,people,people2,memo,saveWay,ftype) values ('";
-                    sqlstr+=btytes+"','";
+                    sqlstr+=oldBytes+"','";
                     sqlstr+=fileno+"','";
                     sqlstr+=escapeSql(oldname)+"','";
                     sqlstr+=escapeSql(tmfname)+"','";
@@ -335,7 +334,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=System.DateTime.Now.Date+"','";
                     sqlstr+=thePeople+"','";
-                    sqlstr+=ctype+"','";
+                    sqlstr+=loginid+"','";
                     sqlstr+=escapeSql(TxtMemo.Text.Trim())+"','folder','";
                     sqlstr+=escapeSql(theFType)+"')";
                     cmd=new SqlCommand(sqlstr,conn,Mytrans);
@@ -344,7 +343,7 @@ public partial class Document_updateVer : System.Web.UI.Page
                 }
             }
             ftppath="/"+filename   ;
-            if(theSaveWay.ToLower()=="ftp" && fcontList!="")
+            if(theSaveWay.ToLower()=="ftp" && ftpTreePath!="")
             {
                 sqlstr="update vtfile set ftppath='"+escapeSql(ftppath)+"',ffname='";
             }
@@ -390,11 +389,11 @@ public partial class Document_updateVer : System.Web.UI.Page
             Mytrans.Commit();
             if(chk_saveOld.Checked)//如果需要删除旧的版本（提交之后再删；同名的旧文件已被新文件覆盖，不删）
             {
-                if(theSaveWay=="ftp" && tmffname.Trim()!=ftppath)
+                if(theSaveWay=="ftp" && oldFtpPath.Trim()!=ftppath)
                 {
                     try
                     {
-                        string ftpfname=LDBcon.getTotalPath(theTreeid,"ftp")+tmffname;
+                        string ftpfname=LDBcon.getTotalPath(theTreeid,"ftp")+oldFtpPath;
                         CryptoHelp.deleteFtpFile(ftpfname);                           
                     }
                     catch
@@ -425,7 +424,7 @@ public partial class Document_updateVer : System.Web.UI.Page
         if(IsCommit)
         {
             sendMsgToChecker(theFState,fileno);
-            string uname=commons.getUserInfo(ctype,"Uname");
+            string uname=commons.getUserInfo(loginid,"Uname");
             XJone.insertvtLog(uname,"更新文件: "+TextBox1.Text,"文件修改操作",System.DateTime.Now);
             Response.Write("<script>");
             Response.Write("window.opener.parent['homeLeft'].location='../myapp/appleft.aspx?a=0';");
@@ -438,7 +437,7 @@ public partial class Document_updateVer : System.Web.UI.Page
     protected void sendMsgToChecker(string fs,string fno)
     {
         if(Session["loginid"]==null) return;
-        string ctype=Session["loginid"].ToString();
+        string loginid=Session["loginid"].ToString();
         string MsgTo="";
         string ftitle=LDBcon.comClassRetStr("select fname from vtfile where fileno='"+fno+"'","fname");
         try
@@ -446,17 +445,17 @@ public partial class Document_updateVer : System.Web.UI.Page
         if(fs=="待审核文件")
         {
             MsgTo=LDBcon.comClassRetStr("select checker from vtfile where fileno='"+fno+"'","checker");
-            email.sendSystemMsg(MsgTo,ctype,"文件改版审核通知","文件："+ftitle+"已经改版，请您尽快审核。",System.DateTime.Now,1);
+            email.sendSystemMsg(MsgTo,loginid,"文件改版审核通知","文件："+ftitle+"已经改版，请您尽快审核。",System.DateTime.Now,1);
         }
         else if(fs=="待批准文件")
         {
             MsgTo=LDBcon.comClassRetStr("select approver from vtfile where fileno='"+fno+"'","approver");
-            email.sendSystemMsg(MsgTo,ctype,"文件改版批准通知","文件："+ftitle+"已经改版，请您尽快批准。",System.DateTime.Now,1);
+            email.sendSystemMsg(MsgTo,loginid,"文件改版批准通知","文件："+ftitle+"已经改版，请您尽快批准。",System.DateTime.Now,1);
         }
         else if(fs=="待发送文件")
         {
             MsgTo=LDBcon.comClassRetStr("select sender from vtfile where fileno='"+fno+"'","sender");
-            email.sendSystemMsg(MsgTo,ctype,"文件改版发送通知","文件："+ftitle+"已经改版，请您尽快发送。",System.DateTime.Now,1);
+            email.sendSystemMsg(MsgTo,loginid,"文件改版发送通知","文件："+ftitle+"已经改版，请您尽快发送。",System.DateTime.Now,1);
         }
         }
         catch{}
