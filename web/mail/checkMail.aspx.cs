@@ -29,7 +29,7 @@ public partial class mail_checkMail : System.Web.UI.Page
 
                 if (Request["pg"] != null)
                 {
-                    string pgid = Request["pg"].ToString().Trim();
+                    string pgid = Request["pg"].Trim();
                     if (pgid == "1")
                     {
                         Response.Write("<script>");
@@ -79,8 +79,6 @@ public partial class mail_checkMail : System.Web.UI.Page
         string attId = LDBcon.comClassRetStr("select attid from msg where id=" + lb.Text, "attid").Trim();
         if (attId != "")
         {
-            string attname = LDBcon.comClassRetStr("select attname from msgAttachs where id=" + attId, "attname");
-            string extname = attname.Substring(attname.LastIndexOf(".") + 1, attname.Length - attname.LastIndexOf('.') - 1);
             Response.Write("<script>");
             Response.Write(" window.open('../Document/openDoc.aspx?from=msgAttachs&id=" + attId + "','','');");
             Response.Write("</script>");
@@ -104,11 +102,9 @@ public partial class mail_checkMail : System.Web.UI.Page
 
     protected string Getattname2(object o)
     {
-        string s = "";
         if (LDBcon.checkexit("select attname from msgAttachs where id=" + Convert.ToString(o)))
         {
-            s = "下载";
-            return s;
+            return "下载";
         }
         else
         {
@@ -122,24 +118,21 @@ public partial class mail_checkMail : System.Web.UI.Page
     /// </summary>
     protected string Getimg(object o)
     {
-        string s = Convert.ToBoolean(o) ? "yd.gif" : "wd.gif";
-        return s;
+        return Convert.ToBoolean(o) ? "yd.gif" : "wd.gif";
     }
     /// <summary>
     /// 用于显示邮件是否待办
     /// </summary>
     protected string Getimg1(object o)
     {
-        string s = Convert.ToBoolean(o) ? "db.gif" : "wb.gif";
-        return s;
+        return Convert.ToBoolean(o) ? "db.gif" : "wb.gif";
     }
     /// <summary>
     /// 用于显示邮件是否紧急
     /// </summary>
     protected string Getjj(object o)
     {
-        string s = Convert.ToBoolean(o) ? "紧急" : "普通";
-        return s;
+        return Convert.ToBoolean(o) ? "紧急" : "普通";
     }
 
     protected void LinkButton1_Click(object sender, EventArgs e)//附件不在邮箱里，需单独下载

@@ -11,8 +11,7 @@ public partial class mail_myMailleft : System.Web.UI.Page
     {
         if(Request["a"]!=null)
         {
-            int i=Convert.ToInt32(Request.QueryString["a"].Trim());
-            Accordion1.SelectedIndex=i;
+            Accordion1.SelectedIndex=Convert.ToInt32(Request.QueryString["a"].Trim());
         }
     }
 }

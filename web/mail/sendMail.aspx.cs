@@ -75,12 +75,12 @@ public partial class SystemManagement_Default : System.Web.UI.Page
                 // 每次多选发给
                 List<string> lt = ViewState["uid"] as List<string>;
                 string toid = "";
-                Stream theExcelFile = FileUpload1.PostedFile.InputStream;
-                string attId = Fileupload.FileToSqlBlob(attname, theExcelFile);
+                Stream attStream = FileUpload1.PostedFile.InputStream;
+                string attId = Fileupload.FileToSqlBlob(attname, attStream);
 
-                if (theExcelFile != null)
+                if (attStream != null)
                 {
-                    theExcelFile = null;
+                    attStream = null;
                 }
 
                 if (attId != null && attId != "")

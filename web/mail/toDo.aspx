@@ -26,7 +26,7 @@
                 </asp:TemplateField>
                 <asp:HyperLinkField DataTextField="topic" HeaderText="主题" DataNavigateUrlFields="id" DataNavigateUrlFormatString="checkMail.aspx?id={0}&pg=2" Target="_blank" />
                 <asp:TemplateField HeaderText="内容">
-                    <ItemTemplate><%# GetContents20(Eval("contents")) %></ItemTemplate>
+                    <ItemTemplate><%# GetContents30(Eval("contents")) %></ItemTemplate>
                 </asp:TemplateField>
                 <asp:BoundField DataField="cdate" HeaderText="日期" />
                 <asp:TemplateField HeaderText="紧急">

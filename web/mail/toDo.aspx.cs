@@ -40,8 +40,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
     /// </summary>
     public string Getjj(object o)
     {
-        string s = Convert.ToBoolean(o) ? "紧急" : "普通";
-        return s;
+        return Convert.ToBoolean(o) ? "紧急" : "普通";
     }
 
     protected string GetUname(object o)
@@ -49,7 +48,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
         return LDBcon.comClassRetStr("select Uname from vtUser where loginid='" + Convert.ToString(o).Replace("'", "''") + "'", "Uname");
     }
 
-    protected string GetContents20(object o)
+    protected string GetContents30(object o)
     {
         string s = Convert.ToString(o);
         int len = s.Length;
@@ -70,13 +69,11 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
 
     protected string Getimg(object o)
     {
-        string s = Convert.ToBoolean(o) ? "yd.gif" : "wd.gif";
-        return s;
+        return Convert.ToBoolean(o) ? "yd.gif" : "wd.gif";
     }
     protected string Getimg1(object o)
     {
-        string s = Convert.ToBoolean(o) ? "db.gif" : "wb.gif";
-        return s;
+        return Convert.ToBoolean(o) ? "db.gif" : "wb.gif";
     }
 
     protected void CheckBox2_CheckedChanged(object sender, EventArgs e)
@@ -165,7 +162,7 @@ public partial class SystemManagement_toDo : System.Web.UI.Page
             string s = "";
             for (int i = 0; i < lt.Count; i++)
             {
-                s += lt[i].ToString() + ",";
+                s += lt[i] + ",";
             }
             LDBcon.executeQry(string.Format("update msg set toDo=0 where id in(" + s.Substring(0, s.Length - 1) + ")"));
         }

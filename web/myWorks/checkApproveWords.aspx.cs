@@ -14,8 +14,8 @@ public partial class myWorks_checkApproveWords : System.Web.UI.Page
         if (Session["loginID"] == null)
             Response.Redirect("../relogin.aspx");
 
-        string type = Convert.ToString(Request["type"]).Trim();
-        string str1 = type == "1" ? "审核" : "批准";
+        string type = Request["type"].Trim();
+        string typeName = type == "1" ? "审核" : "批准";
         SqlConnection con = LDBcon.getcon();
         SqlCommand cmd = con.CreateCommand();
         SqlDataReader dr;
@@ -34,14 +34,14 @@ public partial class myWorks_checkApproveWords : System.Web.UI.Page
             cmd.CommandText = "select vtuser.uname,toApproveFile.cdate,toApproveFile.state,toApproveFile.leaderword from toApproveFile left join vtuser on vtuser.loginid=toApproveFile.leaderid" +
                 " where toApproveFile.fileno=@fileno and toApproveFile.state like @state order by toApproveFile.id";
             cmd.Parameters.AddWithValue("@fileno", lbl_fileno.Text);
-            cmd.Parameters.AddWithValue("@state", "%" + str1.Substring(0, 1) + "%");
+            cmd.Parameters.AddWithValue("@state", "%" + typeName.Substring(0, 1) + "%");
             dr = cmd.ExecuteReader();
             while (dr.Read())
             {
-                str = str + " <table  cellpadding='0' cellspacing='0' style='width: 600px'><tr><td style='width: 86px;'>" + str1 + "人：</td><td >" + dr["uname"].ToString() +
-                    "</td></tr><tr><td style='width: 86px; '>" + str1 + "日期：</td><td> " + dr["cdate"].ToString() +
-                    " </td></tr><tr><td style='width: 86px; '>" + str1 + "结果：</td><td>" + dr["state"].ToString().Trim() +
-                    "</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>" + str1 + "意见：</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;" + HttpUtility.HtmlEncode(dr["leaderword"].ToString()) +
+                str = str + " <table  cellpadding='0' cellspacing='0' style='width: 600px'><tr><td style='width: 86px;'>" + typeName + "人：</td><td >" + dr["uname"].ToString() +
+                    "</td></tr><tr><td style='width: 86px; '>" + typeName + "日期：</td><td> " + dr["cdate"].ToString() +
+                    " </td></tr><tr><td style='width: 86px; '>" + typeName + "结果：</td><td>" + dr["state"].ToString().Trim() +
+                    "</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>" + typeName + "意见：</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;" + HttpUtility.HtmlEncode(dr["leaderword"].ToString()) +
                     "</td></tr></table>";
             }
             dr.Close();

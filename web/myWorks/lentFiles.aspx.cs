@@ -158,11 +158,11 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
 
     protected void DropDownList1_SelectedIndexChanged( object sender, EventArgs e )
     {
-        NewMethod();
+        grid1BindByState();
 
     }
 
-    private void NewMethod()
+    private void grid1BindByState()
     {
         if ( Session[ "loginid" ] == null )
         {
@@ -217,7 +217,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
     protected void GridView1_PageIndexChanging( object sender, GridViewPageEventArgs e )
     {
         GridView1.PageIndex = e.NewPageIndex;
-        NewMethod();
+        grid1BindByState();
 
     }
 
@@ -244,7 +244,6 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
             lblstate.Text = "删除记录操作失败！";
             return;
         }
-        string s=LDBcon.comClassRetStr( "select state from lentFile where id=" + lentId, "state" );
         string fileno = LDBcon.comClassRetStr( "select fileno from lentFile where id=" + lentId, "fileno" );
 
           try
@@ -274,7 +273,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
             ScriptManager.RegisterClientScriptBlock(this, GetType()," ",js,false);
             
             lblstate.Text = "删除记录操作成功！";
-            NewMethod();
+            grid1BindByState();
           }
           catch
           {
@@ -295,7 +294,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
         {
           
             lkb = ( LinkButton )GridView1.Rows[i].FindControl( "linkb_checkleaderwords" );
-            lkb.OnClientClick = "ssx(" + System.Web.HttpUtility.UrlEncode(lkb.ValidationGroup.ToString().Trim())+ ",1)";
+            lkb.OnClientClick = "ssx(" + System.Web.HttpUtility.UrlEncode(lkb.ValidationGroup.Trim())+ ",1)";
             Label lbl = GridView1.Rows[ i ].FindControl( "lbl_state" ) as Label;
           
 
@@ -303,7 +302,7 @@ public partial class myWorks_lentFiles : System.Web.UI.Page
             {
                 LinkButton lkb2 = GridView1.Rows[ i ].Cells[ 6 ].FindControl( "linkb_download" ) as LinkButton;
                 lkb2.Visible = true;
-                lkb2.OnClientClick = "df("+ lkb2.ValidationGroup.ToString().Trim() + " )";
+                lkb2.OnClientClick = "df("+ lkb2.ValidationGroup.Trim() + " )";
             }
 
 

@@ -87,7 +87,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
         SqlConnection cn = LDBcon.getcon();
         SqlTransaction ts = null;
         SqlCommand cmd = null;
-        bool SemaCount = false;
+        bool deleted = false;
         string fno = "";
         string way = "";
         try
@@ -120,7 +120,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
             cmd.ExecuteNonQuery();
             cmd.CommandText = "delete from noRightFile where fileno='" + fno + "'";
             cmd.ExecuteNonQuery();
-            SemaCount = true;
+            deleted = true;
             ts.Commit();
 
 
@@ -128,14 +128,14 @@ public partial class myWorks_notApproved : System.Web.UI.Page
         catch
         {
             lbl_state.Text = "删除记录操作失败!";
-            SemaCount = false;
+            deleted = false;
             if (ts != null) ts.Rollback();
         }
         finally
         {
             cn.Close();
         }
-        if (SemaCount)
+        if (deleted)
         {
             string uname = LDBcon.comClassRetStr("select uname from vtUser where loginid='" + loginid + "'", "uname");
             XJone.insertvtLog(uname, "删除文件记录及文件：文件编号： " + fno, "文件退回操作", System.DateTime.Now);
@@ -169,7 +169,7 @@ public partial class myWorks_notApproved : System.Web.UI.Page
     }
     protected void sendMsg(string logid, string loginList, string fstate, string fname)
     {
-        string[] l = new string[20];
+        string[] l;
         Char spu = '$';
         if (loginList.Contains(";"))
             spu = ';';
@@ -229,9 +229,9 @@ public partial class myWorks_notApproved : System.Web.UI.Page
         for (int i = 0; i < count; i++)
         {
             LinkButton linkb = (LinkButton)GridView1.Rows[i].FindControl("linkb_checkleaderwords");
-            linkb.OnClientClick = "px(" + Server.UrlEncode(linkb.ValidationGroup.ToString().Trim()) + ",1)";
+            linkb.OnClientClick = "px(" + Server.UrlEncode(linkb.ValidationGroup.Trim()) + ",1)";
             linkb = (LinkButton)GridView1.Rows[i].FindControl("linkb_checkleaderwords2");
-            linkb.OnClientClick = "px(" + Server.UrlEncode(linkb.ValidationGroup.ToString().Trim()) + ",2)";
+            linkb.OnClientClick = "px(" + Server.UrlEncode(linkb.ValidationGroup.Trim()) + ",2)";
         }
 
     }
