@@ -15,7 +15,7 @@ public partial class myApp_checkLeaderWord2 : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         long lentId;
-        long.TryParse(Server.UrlDecode(Request["id"].ToString().Trim()), out lentId);
+        long.TryParse(Server.UrlDecode(Request["id"].Trim()), out lentId);
         fileno = LDBcon.comClassRetStr("select fileno from lentfile where id=" + lentId.ToString(), "fileno");
         fname = LDBcon.comClassRetStr("select fname from vtfile where fileno='" + fileno + "'", "fname");
         lbl_fileno.Text = fileno;

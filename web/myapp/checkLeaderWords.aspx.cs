@@ -14,11 +14,11 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
     protected string fname = "";
     protected void Page_Load(object sender, EventArgs e)
     {
-        fileno = LDBcon.comClassRetStr("select fileno from fileapp where id="+safeId(HttpUtility.UrlDecode(Request["id"].ToString().Trim())),"fileno");
+        fileno = LDBcon.comClassRetStr("select fileno from fileapp where id="+safeId(HttpUtility.UrlDecode(Request["id"].Trim())),"fileno");
         fname = LDBcon.comClassRetStr("select fname from vtfile where fileno='"+fileno+"'","fname");
         lbl_fileno.Text = fileno;
         lbl_fname.Text = fname;
-        string type = Request["type"].ToString().Trim();
+        string type = Request["type"].Trim();
         string str1="";string str2="";string str3="";string str4="";string str5="";string str6="";string str7="";string str8="";
         if (type == "1")
         {

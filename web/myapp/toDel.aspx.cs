@@ -42,7 +42,7 @@ public partial class myApp_toDel : System.Web.UI.Page
     protected string GetTreeId()
     {
         long treeId;
-        long.TryParse(Request.QueryString["id"].ToString().Trim(), out treeId);
+        long.TryParse(Request.QueryString["id"].Trim(), out treeId);
         return treeId.ToString();
     }
     protected void grid1Bind()
@@ -125,7 +125,6 @@ public partial class myApp_toDel : System.Web.UI.Page
         {
             return;
         }
-        string userId = Session["loginid"].ToString();
         List<string> list = new List<string>();
         CheckBox ck_id = new CheckBox();
         for (int i = 0; i < GridView1.Rows.Count; i++)
@@ -207,7 +206,6 @@ public partial class myApp_toDel : System.Web.UI.Page
         }
         string filenoapp = "";
         string docname = "";
-        string fdnamestr = "";
 
         for (int i = 0; i < list.Count; i++)
         {
@@ -228,7 +226,6 @@ public partial class myApp_toDel : System.Web.UI.Page
                 continue;
             }
             docname = LDBcon.comClassRetStr("select fname from vtFile where id=" + list[i].Trim(), "fname").Trim();
-            fdnamestr = fdnamestr + docname + " , ";
             try
             {
                 string sql = @"insert into fileApp (fileno,fname,lenderId,approverId,state,returned,cdate,lendReason,lenderState) values ('{0}','{1}','{2}','{3}','{4}',{5},'{6}','{7}','{8}')";

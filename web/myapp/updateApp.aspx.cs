@@ -28,7 +28,7 @@ public partial class myApp_updateApp : System.Web.UI.Page
         {
             if ( ( Request.QueryString["id"] ?? "" ).Trim() == "" )
                 return;
-            string id = Request.QueryString[ "id" ].ToString().Trim();
+            string id = Request.QueryString[ "id" ].Trim();
             int treeId;
             if (!int.TryParse(id, out treeId) || LDBcon.comClassRetStr("select fileAdministrator from vttree where treeId=" + treeId, "fileAdministrator").ToLower()!= loginid.ToLower())
             {
@@ -141,7 +141,6 @@ public partial class myApp_updateApp : System.Web.UI.Page
 
         if ( Session[ "loginid" ] == null )
             return ;
-        string loginid = Session[ "loginid" ].ToString();
 
 
         List<string> frelist = new List<string>();
@@ -233,7 +232,6 @@ public partial class myApp_updateApp : System.Web.UI.Page
 
         string fileno = "";
         string fname = "";
-        string uplogid = "";
         SqlConnection con = LDBcon.getcon();
         con.Open();
         SqlCommand cmd = null;
@@ -272,14 +270,12 @@ public partial class myApp_updateApp : System.Web.UI.Page
 
                     cmd.ExecuteNonQuery();
 
-                    uplogid = upapprover;
-
                     //插入一条记录到系统临时消息表
-                    email.sendSystemMsg(uplogid,loginid, "文件修改申请审批通知", "您有新的文件修改申请需要审批.文件:" + fname + " 请尽快办理.", System.DateTime.Now, 1);
+                    email.sendSystemMsg(upapprover,loginid, "文件修改申请审批通知", "您有新的文件修改申请需要审批.文件:" + fname + " 请尽快办理.", System.DateTime.Now, 1);
                     //判断是否要发送email:
                     if ( CheckBox4.Checked )
                     {
-                        email.dealEmail( "您有新的文件修改申请需要审批.文件:" + fname + " 请尽快办理.",uplogid, "文件修改申请审批",Server.MapPath(LDBcon.xmlPath));
+                        email.dealEmail( "您有新的文件修改申请需要审批.文件:" + fname + " 请尽快办理.",upapprover, "文件修改申请审批",Server.MapPath(LDBcon.xmlPath));
                     }
 
                 }
