@@ -29,7 +29,7 @@ public partial class showLocal : System.Web.UI.Page
         {
             nd = new TreeNode("桌面", "0", "");
             nd.Text = "桌面";
-            nd.Value = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory).ToString();
+            nd.Value = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             TreeView1.Nodes.Add(nd);
 
             nd = new TreeNode("我的电脑", "1", "images/ico/monitor.gif");
@@ -73,7 +73,7 @@ public partial class showLocal : System.Web.UI.Page
                     nd = new TreeNode(drv.Path, "2", str);
                     TreeView1.Nodes[0].ChildNodes[0].ChildNodes.Add(nd);
                 }
-                TreeView1.Nodes[0].ChildNodes[0].ChildNodes[j].Text = drv.Path.ToString();
+                TreeView1.Nodes[0].ChildNodes[0].ChildNodes[j].Text = drv.Path;
                 j++;
             }
 
@@ -93,14 +93,12 @@ public partial class showLocal : System.Web.UI.Page
                     {
                         fldrs = drv.RootFolder.SubFolders;
 
-                        int j = 0;
                         foreach (Folder fldr in fldrs)
                         {
                             nd = new TreeNode(fldr.Name, "", "images/ico/folder.gif");
                             nd.Value = TreeView1.Nodes[0].ChildNodes[0].ChildNodes[i].Text + "/" +fldr.Name;
                             nd.PopulateOnDemand = true;
                             TreeView1.Nodes[0].ChildNodes[0].ChildNodes[i].ChildNodes.Add(nd);
-                            j++;
                         }
                     }
 

@@ -23,8 +23,7 @@ public partial class sysLeft : System.Web.UI.Page
             }
             if (Request.QueryString["tyu"] != null)
             {
-                string tyu = Request.QueryString["tyu"].ToString().Trim();
-                Accordion1.SelectedIndex = Convert.ToInt32(tyu);
+                Accordion1.SelectedIndex = Convert.ToInt32(Request.QueryString["tyu"].Trim());
             }
             TcTreevftile();
         }
@@ -36,9 +35,9 @@ public partial class sysLeft : System.Web.UI.Page
         {
             string myUser = Session["loginid"].ToString();
             string roleID = LDBcon.comClassRetStr("select * from vtUser where loginId='" + myUser.Replace("'", "''") + "'", "RoleId");
-            string myXml = LDBconTow.getstring_reads(Convert.ToInt32(roleID));
+            string mySql = LDBconTow.getstring_reads(Convert.ToInt32(roleID));
             TreeView treevFile = AccordionPane3.FindControl("treevFile") as TreeView;
-            LDBcon.get2(treevFile, myXml, "K0", "systemManagement/folderMgt.aspx", "homeRight");
+            LDBcon.get2(treevFile, mySql, "K0", "systemManagement/folderMgt.aspx", "homeRight");
         }
     }
 }

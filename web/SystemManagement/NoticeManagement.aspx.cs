@@ -57,19 +57,19 @@ public partial class SystemManagement_NoticeManagement : System.Web.UI.Page
     {
           lbl_state.Text = "";
         // 获取关键字
-        string keyword = this.txtKeyword.Text.ToString().Trim().ToLower().Replace("'", "''");
+        string keyword = this.txtKeyword.Text.Trim().ToLower().Replace("'", "''");
         if (keyword == "")
         {
             this.txtKeyword.Focus();
             
             return;
         }
-        string dpdkeyword = this.dpdKeywords.SelectedValue.ToString();
+        string dpdkeyword = this.dpdKeywords.SelectedValue;
         // 获取开始时间
-        string startDate = txtD1.Value.ToString().Trim().Replace("'", "''");
+        string startDate = txtD1.Value.Trim().Replace("'", "''");
 
         // 获取结束时间
-        string endDate = txtD2.Value.ToString().Trim().Replace("'", "''");
+        string endDate = txtD2.Value.Trim().Replace("'", "''");
         if (dpdkeyword == "" || this.dpdKeywords.Items.FindByValue(dpdkeyword) == null)
         {
             this.dpdKeywords.Focus();
@@ -152,7 +152,6 @@ public partial class SystemManagement_NoticeManagement : System.Web.UI.Page
         {
             return;
         }
-        string gsid = Session["loginid"].ToString();
         string sql = "";
         if (Radio1.Checked)
         {
@@ -232,7 +231,6 @@ public partial class SystemManagement_NoticeManagement : System.Web.UI.Page
         {
             return;
         }
-        string gsid = Session["loginid"].ToString();
         string sql = "";
         try
         {

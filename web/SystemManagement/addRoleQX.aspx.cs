@@ -26,8 +26,8 @@ public partial class SystemManagement_addRoleQX : System.Web.UI.Page
             try
             {
                 string Roleid = LDBcon.comClassRetStr("select roleId from vtUser where loginId='" + Session["loginid"].ToString().Replace("'", "''") + "'", "RoleId");
-                string strStr = LDBconTow.getstring_reads(Convert.ToInt32(Roleid));
-                LDBcon.get2(TreeView1, strStr, "K0", "", "");
+                string strSql = LDBconTow.getstring_reads(Convert.ToInt32(Roleid));
+                LDBcon.get2(TreeView1, strSql, "K0", "", "");
                 Label4.Text = LDBcon.comClassRetStr("select roleName from vtrole where roleId=" + Convert.ToInt32(Request.QueryString["id"].Trim()), "RoleName");
             }
             catch
@@ -121,9 +121,9 @@ public partial class SystemManagement_addRoleQX : System.Web.UI.Page
         }
         int reads = chk_reads.Checked ? 1 : 0;
         int adds = chk_adds.Checked ? 1 : 0;
-        int downloadV = chk_download.Checked ? 1 : 0;
+        int download = chk_download.Checked ? 1 : 0;
         int deletes = chk_deletes.Checked ? 1 : 0;//模拟删除
-        int lendsCopy = chk_lend.Checked ? 1 : 0;//借阅
+        int lends = chk_lend.Checked ? 1 : 0;//借阅
         int prints = chk_prints.Checked ? 1 : 0;//打印
         int editOffices = chk_editOffice.Checked ? 1 : 0;
 
@@ -173,7 +173,7 @@ public partial class SystemManagement_addRoleQX : System.Web.UI.Page
                                      "mapDels={19}," +
                                      "editOffice={23} "+
                                      " where roleid={20} and treeid= {21}";
-                LDBcon.executeQry(string.Format(str_update, adds, reads, lendsCopy, downloadV, prints, deletes, attris, attAdds, attReads, attDownload, attPrints, attDels, verAdds, verReads, verDownload, verDels, relatedAdds, relatedDels, mapAdds, mapDels, roleId, treeId,verPrints,editOffices));
+                LDBcon.executeQry(string.Format(str_update, adds, reads, lends, download, prints, deletes, attris, attAdds, attReads, attDownload, attPrints, attDels, verAdds, verReads, verDownload, verDels, relatedAdds, relatedDels, mapAdds, mapDels, roleId, treeId,verPrints,editOffices));
                 Label3.Text = "操作成功！";
             }
             else
@@ -203,7 +203,7 @@ public partial class SystemManagement_addRoleQX : System.Web.UI.Page
                     "roleid, " +
                     "treeid , editOffice" +
                     ") " +
-                    "values (" + adds + "," + reads + "," + lendsCopy + "," + downloadV + "," + prints + "," + deletes + "," + attris + "," + attAdds + "," + attReads + "," + attDownload + "," + attPrints + "," + attDels + "," + verAdds + "," + verReads + "," + verDownload + "," + verPrints + "," + verDels + "," + relatedAdds + "," + relatedDels + "," + mapAdds + "," + mapDels + "," + roleId + "," + treeId + "," + editOffices + ") ");
+                    "values (" + adds + "," + reads + "," + lends + "," + download + "," + prints + "," + deletes + "," + attris + "," + attAdds + "," + attReads + "," + attDownload + "," + attPrints + "," + attDels + "," + verAdds + "," + verReads + "," + verDownload + "," + verPrints + "," + verDels + "," + relatedAdds + "," + relatedDels + "," + mapAdds + "," + mapDels + "," + roleId + "," + treeId + "," + editOffices + ") ");
                 Label3.Text = "操作成功！";
             }
         }

@@ -54,8 +54,6 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
                 dropd_period.Text = sdr["b_period"].ToString().Trim();
                 dropd_days.Text = sdr["b_days"].ToString().Trim();
                 Radio1.Checked = Convert.ToBoolean(sdr["b_auto"].ToString());
-                string ftpPath = sdr["ftp_path"].ToString().Trim();
-                string foldPath = sdr["folder_path"].ToString().Trim();
             }
         }
         catch { }
@@ -188,7 +186,7 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
                 {
                     //开始备份
                     string today = getToday();//当前系统日期
-                    string day_delete = getToDeleteDay(Convert.ToInt32(b_days));//要删除的日期日期
+                    string day_delete = getToDeleteDay(b_days);//要删除的日期日期
                     //第一步：判断是否存在备份数据，有就删除
                     if (Directory.Exists(goalPath + "folder-" + today))
                     {
@@ -294,11 +292,11 @@ public partial class SystemManagement_data_backup : System.Web.UI.Page
     {
         int day = 0, month = 0, year = 0;
         DateTime currentTime = DateTime.Now;
-        day = Convert.ToInt32(currentTime.Day);
+        day = currentTime.Day;
         DateTime currentTime1 = DateTime.Now;
-        month = Convert.ToInt32(currentTime1.Month);
+        month = currentTime1.Month;
         DateTime currentTime2 = DateTime.Now;
-        year = Convert.ToInt32(currentTime2.Year);
+        year = currentTime2.Year;
         if (day < days_ago)
         {
             month--;
