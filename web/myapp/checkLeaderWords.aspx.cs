@@ -19,22 +19,22 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
         lbl_fileno.Text = fileno;
         lbl_fname.Text = fname;
         string type = Request["type"].Trim();
-        string str1="";string str2="";string str3="";string str4="";string str5="";string str6="";string str7="";string str8="";
+        string cap0="";string agree="";string notagree="";string tosb="";string done="";string cap1="";string cap2="";string cap3="";
         if (type == "1")
         {
-            str1="批准人：";
-            str2="同意";str3="不同意";str4="转他人";str5="完成";
-            str6="批准日期：";
-            str7="批准结果：";
-            str8="批准意见：";
+            cap0="批准人：";
+            agree="同意";notagree="不同意";tosb="转他人";done="完成";
+            cap1="批准日期：";
+            cap2="批准结果：";
+            cap3="批准意见：";
         }
         else if (type == "2")
         {
-            str1="批准人：";
-            str2="同意";str3="不同意";str4="转他人";str5="完成";
-            str6="批准日期：";
-            str7="批准结果：";
-            str8="批准意见：";
+            cap0="批准人：";
+            agree="同意";notagree="不同意";tosb="转他人";done="完成";
+            cap1="批准日期：";
+            cap2="批准结果：";
+            cap3="批准意见：";
         }
         SqlConnection con=LDBcon.getcon();
         SqlCommand cmd=con.CreateCommand();
@@ -46,12 +46,12 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
         {
             
             cmd.CommandText="select * from fileapp where lenderstate='修改' and  fileno='"+fileno+
-            "' and (state='"+str2+"' or state='"+str3+"' or state='"+str4+"' or state='"+str5+"')"+" order by adate ";
+            "' and (state='"+agree+"' or state='"+notagree+"' or state='"+tosb+"' or state='"+done+"')"+" order by adate ";
         }
         else if(type=="2")
         {
             cmd.CommandText="select * from fileapp where lenderstate='销毁' and  fileno='"+fileno+
-            "' and (state='"+str2+"' or state='"+str3+"' or state='"+str4+"' or state='"+str5+"')"+" order by adate ";
+            "' and (state='"+agree+"' or state='"+notagree+"' or state='"+tosb+"' or state='"+done+"')"+" order by adate ";
         }
         
         try
@@ -61,15 +61,15 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
             while(dr.Read())
             {
                 str=str+" <table  cellpadding='0' cellspacing='0' style='width: 600px'><tr><td style='width: 86px;'>"
-                    +str1+"</td><td >";
+                    +cap0+"</td><td >";
                 str=str+LDBcon.comClassRetStr("select uname from vtuser where loginid='"+dr["approverid"].ToString().Trim()+"'","uname");
                 
                 str=str+"</td></tr><tr><td style='width: 86px; '>"
-                    +str6+"</td><td> ";
+                    +cap1+"</td><td> ";
                 str=str+dr["adate"].ToString();
                 
                 str=str+" </td></tr><tr><td style='width: 86px; '>"
-                    +str7+"</td><td>";
+                    +cap2+"</td><td>";
                 if(dr["state"].ToString().Trim()=="完成")
                 {
                     str=str+"同意";
@@ -88,7 +88,7 @@ public partial class myApp_checkLeaderWords : System.Web.UI.Page
                 }
                 
                 str=str+"</td></tr><tr><td style='width: 86px;   border-bottom: black 1px dashed;'>"
-                    +str8+"</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;";
+                    +cap3+"</td><td  style=' border-bottom: black 1px dashed;'>&nbsp;";
                 str=str+HttpUtility.HtmlEncode(dr["leaderReason"].ToString());
                     
                 str=str+"</td></tr></table>";
