@@ -584,7 +584,7 @@ public partial class Document_CreateFile : System.Web.UI.Page
     {
         mytext.Value = fileno;
 
-        bool cc = false;
+        bool isDropdown = false;
         string sql = "select * from vtfile where fileno='" + fileno + "'";
 
         string mystate = "";
@@ -653,26 +653,26 @@ public partial class Document_CreateFile : System.Web.UI.Page
                     btn_approver.Enabled = false;
                 }
 
-                string D1 = sdr["sender"].ToString().Trim();
+                string selectedId = sdr["sender"].ToString().Trim();
            
-                LDBconTow.dropdownlistBind(dpdsend, "uname", "loginid", D1, "select  uname,loginid from vtuser where approverYes=1");
-                D1 = sdr["updateapprover"].ToString().Trim();
-                LDBconTow.dropdownlistBind(dpdupdate, "uname", "loginid", D1, "select  uname,loginid from vtuser where approverYes=1");
+                LDBconTow.dropdownlistBind(dpdsend, "uname", "loginid", selectedId, "select  uname,loginid from vtuser where approverYes=1");
+                selectedId = sdr["updateapprover"].ToString().Trim();
+                LDBconTow.dropdownlistBind(dpdupdate, "uname", "loginid", selectedId, "select  uname,loginid from vtuser where approverYes=1");
                 //又否权限锁定检测
                 if (vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "LockInUpdateEApeople").ToLower() == "true")
                 {
                     dpdupdate.Enabled = false;
                 }
 
-                D1 = sdr["lendapprover"].ToString().Trim();
-                LDBconTow.dropdownlistBind(dpdlend, "uname", "loginid", D1, "select uname,loginid from vtuser where approverYes=1");
+                selectedId = sdr["lendapprover"].ToString().Trim();
+                LDBconTow.dropdownlistBind(dpdlend, "uname", "loginid", selectedId, "select uname,loginid from vtuser where approverYes=1");
                 if (vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "LockInLendEApeople").ToLower() == "true")
                 {
                     dpdlend.Enabled = false;
                 }
 
-                D1 = sdr["delapprover"].ToString().Trim();
-                LDBconTow.dropdownlistBind(dpdDel, "uname", "loginid", D1, "select uname,loginid from vtuser where approverYes=1");
+                selectedId = sdr["delapprover"].ToString().Trim();
+                LDBconTow.dropdownlistBind(dpdDel, "uname", "loginid", selectedId, "select uname,loginid from vtuser where approverYes=1");
                 if (vtconfig.GetElement(Server.MapPath(LDBcon.xmlPath), "LockInDelEApeople").ToLower() == "true")
                 {
                     dpdDel.Enabled = false;
@@ -680,8 +680,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
 
                 //文件接受者部分自动选中处理
 
-                D1 = sdr["loginid"].ToString().Trim();
-                LDBconTow.dropdownlistBind(DropDownList2, "uname", "loginid", D1, "select uname,loginid from vtuser where approverYes=1");
+                selectedId = sdr["loginid"].ToString().Trim();
+                LDBconTow.dropdownlistBind(DropDownList2, "uname", "loginid", selectedId, "select uname,loginid from vtuser where approverYes=1");
 
               
                 //文件状态
@@ -726,8 +726,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl11_showname.Text = nvarchar1;
                     lbl11_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar1' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar1' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar11.Visible = false;
                         dpd_11.Visible = true;
@@ -757,8 +757,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl22_showname.Text = nvarchar2;
                     lbl22_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar2' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar2' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar22.Visible = false;
                         dpd_22.Visible = true;
@@ -788,8 +788,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl33_showname.Text = nvarchar3;
                     lbl33_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar3' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar3' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar33.Visible = false;
                         dpd_33.Visible = true;
@@ -818,8 +818,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl44_showname.Text = nvarchar4;
                     lbl44_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar4' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar4' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar44.Visible = false;
                         dpd_44.Visible = true;
@@ -849,8 +849,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl55_showname.Text = nvarchar5;
                     lbl55_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar5' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar5' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar55.Visible = false;
                         dpd_55.Visible = true;
@@ -880,8 +880,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl66_showname.Text = nvarchar6;
                     lbl66_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar6' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar6' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar66.Visible = false;
                         dpd_66.Visible = true;
@@ -911,8 +911,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl77_showname.Text = nvarchar7;
                     lbl77_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar7' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar7' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar77.Visible = false;
                         dpd_77.Visible = true;
@@ -942,8 +942,8 @@ public partial class Document_CreateFile : System.Web.UI.Page
                 {
                     lbl88_showname.Text = nvarchar8;
                     lbl88_showname.Visible = true;
-                    cc = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar8' and drop_yes=1");
-                    if (cc)
+                    isDropdown = LDBcon.checkexit("select id from user_adds where vtfile_name='nvarchar8' and drop_yes=1");
+                    if (isDropdown)
                     {
                         txt_nvarchar88.Visible = false;
                         dpd_88.Visible = true;
