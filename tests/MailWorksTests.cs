@@ -136,12 +136,12 @@ public class MailWorksTests
     public void LentFilesListsFiltersPagesAndDeletes()
     {
         User("mw_l1", "借阅人"); User("mw_lap", "借阅审批人");
-        int fid = site.Insert("insert into vtfile (fileno,fname) values ('DOC-H7-L1','mw借阅甲')");
-        for (int i = 0; i < 8; i++) site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-LX',@p0,'mw_l1','不同意',@p1,0)", "mwfill" + i, DateTime.Now);
-        int a = site.Insert("insert into lentFile (fileno,fname,lenderId,approverId,state,downloads,adate,del) values ('DOC-H7-L1','mw借阅甲','mw_l1','mw_lap','同意',1,@p0,0)", DateTime.Now);
-        int w = site.Insert("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L2','mw借阅乙','mw_l1','待批',@p0,0)", DateTime.Now);
-        site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L3','mw借阅丙','mw_l1','不同意',@p0,0)", DateTime.Now);
-        site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-H7-L4','mw借阅删','mw_l1','待批',@p0,1),('DOC-H7-L5','mw借阅转','mw_l1','转他人',@p0,0)", DateTime.Now);
+        int fid = site.Insert("insert into vtfile (fileno,fname) values ('DOC-MW-L1','mw借阅甲')");
+        for (int i = 0; i < 8; i++) site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-MW-LX',@p0,'mw_l1','不同意',@p1,0)", "mwfill" + i, DateTime.Now);
+        int a = site.Insert("insert into lentFile (fileno,fname,lenderId,approverId,state,downloads,adate,del) values ('DOC-MW-L1','mw借阅甲','mw_l1','mw_lap','同意',1,@p0,0)", DateTime.Now);
+        int w = site.Insert("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-MW-L2','mw借阅乙','mw_l1','待批',@p0,0)", DateTime.Now);
+        site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-MW-L3','mw借阅丙','mw_l1','不同意',@p0,0)", DateTime.Now);
+        site.Exec("insert into lentFile (fileno,fname,lenderId,state,adate,del) values ('DOC-MW-L4','mw借阅删','mw_l1','待批',@p0,1),('DOC-MW-L5','mw借阅转','mw_l1','转他人',@p0,0)", DateTime.Now);
         Browser b = site.Browser("mw_l1");
         Page p = b.Get("myWorks/lentFiles.aspx");
         foreach (string s in new[] { "mw借阅甲", "mw借阅乙", "mw借阅丙", "借阅审批人", "ssx(" + a + ",1)", "df(" + fid + " )" }) Assert.Contains(s, p.Html);
@@ -160,22 +160,22 @@ public class MailWorksTests
         Assert.Contains("删除记录操作成功！", p.Html);
         Assert.DoesNotContain("mw借阅乙", p.Html);
         Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from lentFile where id=@p0", w)));
-        Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from vtLog where uname='借阅人' and logContent='删除借阅申请记录：文件编号： DOC-H7-L2'")));
+        Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from vtLog where uname='借阅人' and logContent='删除借阅申请记录：文件编号： DOC-MW-L2'")));
     }
 
     [Fact]
     public void ReturnedFileOpinionsShowEachUnderItsType()
     {
         User("mw_o1", "意见审核者"); User("mw_o2", "意见批准者");
-        int f = site.Insert("insert into vtfile (fileno,fname,fileState,loginid) values ('DOC-H7-O1','mw意见文件','审批未通过','mw_o0')");
-        int none = site.Insert("insert into vtfile (fileno,fname) values ('DOC-H7-O2','mw无意见')");
-        string back = "insert into toApproveFile (fileno,leaderid,state,leaderword,cdate) values ('DOC-H7-O1',@p0,@p1,@p2,@p3)";
+        int f = site.Insert("insert into vtfile (fileno,fname,fileState,loginid) values ('DOC-MW-O1','mw意见文件','审批未通过','mw_o0')");
+        int none = site.Insert("insert into vtfile (fileno,fname) values ('DOC-MW-O2','mw无意见')");
+        string back = "insert into toApproveFile (fileno,leaderid,state,leaderword,cdate) values ('DOC-MW-O1',@p0,@p1,@p2,@p3)";
         site.Exec(back, "mw_o1", "审核退回 ", "mw请补<b>图表</b>", DateTime.Now);
         site.Exec(back, "mw_o2", "批准退回 ", "mw请加签字", DateTime.Now);
         Browser b = site.Browser("mw_o0");
         Assert.Contains("window.open('checkApproveWords.aspx?id=' + id + '&type=' + t", b.Get("myWorks/notApproved.aspx").Html);
         Page check = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=1"), approve = b.Get("myWorks/checkApproveWords.aspx?id=" + f + "&type=2");
-        Assert.Equal("DOC-H7-O1|mw意见文件", check.Text("lbl_fileno") + "|" + check.Text("lbl_fname"));
+        Assert.Equal("DOC-MW-O1|mw意见文件", check.Text("lbl_fileno") + "|" + check.Text("lbl_fname"));
         Assert.Matches("审核人：</td><td >意见审核者.*审核结果：</td><td>审核退回</td>.*审核意见：.*mw请补&lt;b&gt;图表&lt;/b&gt;", check.Html);
         Assert.Matches("批准人：</td><td >意见批准者.*批准结果：</td><td>批准退回</td>.*批准意见：.*mw请加签字", approve.Html);
         Assert.False(check.Html.Contains("mw请加签字") || approve.Html.Contains("mw请补"));
@@ -187,15 +187,15 @@ public class MailWorksTests
     {
         User("mw_n1", "退回者"); User("mw_ck", "审核者"); User("mw_apv", "批准者");
         int tree = site.Insert("insert into vtTree (treeName,parentId,folderName) values ('mw类别','K0','mwcat')");
-        string ftp = site.Web + "/ftpFiles/mwcat/DOC-H7-F1.txt", folder = site.Web + "/folderFiles/mwcat/DOC-H7-F2.txt";
+        string ftp = site.Web + "/ftpFiles/mwcat/DOC-MW-F1.txt", folder = site.Web + "/folderFiles/mwcat/DOC-MW-F2.txt";
         foreach (string f in new[] { ftp, folder }) { Directory.CreateDirectory(Path.GetDirectoryName(f)); File.WriteAllText(f, "x"); SiteFixture.Sh("chmod 777 " + Path.GetDirectoryName(f)); }
         string file = "insert into vtfile (fileno,fname,version,treeid,fileState,saveWay,ftppath,fpath,loginid,checker,approver) values (@p0,@p1,'A',@p2,'审批未通过',@p3,@p4,@p4,'mw_n1','mw_ck','mw_apv')";
-        int f1 = site.Insert(file, "DOC-H7-F1", "mw退回甲", tree, "ftp", "/DOC-H7-F1.txt");
-        site.Insert(file, "DOC-H7-F2", "mw退回乙", tree, "folder", "/DOC-H7-F2.txt");
+        int f1 = site.Insert(file, "DOC-MW-F1", "mw退回甲", tree, "ftp", "/DOC-MW-F1.txt");
+        site.Insert(file, "DOC-MW-F2", "mw退回乙", tree, "folder", "/DOC-MW-F2.txt");
         string back = "insert into toApproveFile (fileno,leaderid,state,leaderword) values (@p0,@p1,@p2,@p3)";
-        site.Exec(back, "DOC-H7-F1", "mw_ck", "审核退回 ", "请补充附录");
-        site.Exec(back, "DOC-H7-F2", "mw_apv", "批准退回 ", "格式不对");
-        site.Exec("insert into noRightFile (fileno,forbidLoginid) values ('DOC-H7-F1','admin')");
+        site.Exec(back, "DOC-MW-F1", "mw_ck", "审核退回 ", "请补充附录");
+        site.Exec(back, "DOC-MW-F2", "mw_apv", "批准退回 ", "格式不对");
+        site.Exec("insert into noRightFile (fileno,forbidLoginid) values ('DOC-MW-F1','admin')");
         Browser b = site.Browser("mw_n1");
         Page p = b.Get("myWorks/notApproved.aspx");
         foreach (string s in new[] { "mw退回甲", "mw退回乙", "审核者", "批准者", "请补充附录", "格式不对", "px(" + f1 + ",1)", "px(" + f1 + ",2)" }) Assert.Contains(s, p.Html);
@@ -204,11 +204,11 @@ public class MailWorksTests
         Assert.DoesNotContain("mw退回甲", p.Html);
         Assert.False(File.Exists(ftp));
         foreach (string t in new[] { "vtfile", "toApproveFile", "noRightFile" })
-            Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from " + t + " where fileno='DOC-H7-F1'")));
-        Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from vtLog where uname='退回者' and logContent='删除文件记录及文件：文件编号： DOC-H7-F1'")));
+            Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from " + t + " where fileno='DOC-MW-F1'")));
+        Assert.Equal(1, Convert.ToInt32(site.Scalar("select count(*) from vtLog where uname='退回者' and logContent='删除文件记录及文件：文件编号： DOC-MW-F1'")));
         p = b.Post(p, InRow(p, "mw退回乙", "ImageButton2"));
         Assert.Contains("删除记录操作成功!", p.Html);
         Assert.False(File.Exists(folder));
-        Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from vtfile where fileno='DOC-H7-F2'")));
+        Assert.Equal(0, Convert.ToInt32(site.Scalar("select count(*) from vtfile where fileno='DOC-MW-F2'")));
     }
 }

@@ -28,17 +28,17 @@ public class SystemTests
     [Fact]
     public void NoticeListShowsCurrentNoticesInPagesAndPanelOpensAndCloses()
     {
-        for (int i = 0; i <= 10; i++) Notice("H6页" + i.ToString("00"), "h6", new DateTime(2098, 1, 1).AddMinutes(i), new DateTime(2099, 1, 1));
-        Notice("H6页过期", "h6", new DateTime(2098, 2, 1), new DateTime(2001, 1, 1));
+        for (int i = 0; i <= 10; i++) Notice("SY页" + i.ToString("00"), "sy", new DateTime(2098, 1, 1).AddMinutes(i), new DateTime(2099, 1, 1));
+        Notice("SY页过期", "sy", new DateTime(2098, 2, 1), new DateTime(2001, 1, 1));
         Browser b = site.Browser("admin");
         Page p = b.Get(N);
-        Assert.Contains("H6页10", p.Html);
-        Assert.Contains("H6页01", p.Html);
-        Assert.DoesNotContain("H6页00", p.Html);
-        Assert.DoesNotContain("H6页过期", p.Html);
+        Assert.Contains("SY页10", p.Html);
+        Assert.Contains("SY页01", p.Html);
+        Assert.DoesNotContain("SY页00", p.Html);
+        Assert.DoesNotContain("SY页过期", p.Html);
         p = b.PostBack(p, "GridView1", "Page$2");
-        Assert.Contains("H6页00", p.Html);
-        Assert.DoesNotContain("H6页10", p.Html);
+        Assert.Contains("SY页00", p.Html);
+        Assert.DoesNotContain("SY页10", p.Html);
         Assert.Null(p.Input("txtKeyword"));
         p = b.Post(p, "img_open");
         Assert.NotNull(p.Input("txtKeyword"));
@@ -48,57 +48,57 @@ public class SystemTests
     [Fact]
     public void NoticeSearchByFieldFuzzyOrExactWithOrWithoutDates()
     {
-        Notice("H6搜甲", "h6_pa", new DateTime(2020, 5, 5), new DateTime(2099, 1, 1));
-        Notice("H6搜乙", "h6_pb", new DateTime(2021, 6, 6), new DateTime(2001, 1, 1));
+        Notice("SY搜甲", "sy_pa", new DateTime(2020, 5, 5), new DateTime(2099, 1, 1));
+        Notice("SY搜乙", "sy_pb", new DateTime(2021, 6, 6), new DateTime(2001, 1, 1));
         Browser b = site.Browser("admin");
         Page p = b.Post(b.Get(N), "img_open"), s = Find(b, p, "theme", "", false);
-        Assert.Contains("H6搜甲", s.Html);
-        Assert.DoesNotContain("H6搜乙", s.Html);
-        s = Find(b, p, "theme", "h6搜", false);
-        Assert.True(s.Html.Contains("H6搜甲") && s.Html.Contains("H6搜乙"));
-        Assert.DoesNotContain("H6搜", Find(b, p, "theme", "h6搜", true).Html);
-        s = Find(b, p, "theme", "h6搜乙", true);
-        Assert.True(!s.Html.Contains("H6搜甲") && s.Html.Contains("H6搜乙"));
+        Assert.Contains("SY搜甲", s.Html);
+        Assert.DoesNotContain("SY搜乙", s.Html);
+        s = Find(b, p, "theme", "sy搜", false);
+        Assert.True(s.Html.Contains("SY搜甲") && s.Html.Contains("SY搜乙"));
+        Assert.DoesNotContain("SY搜", Find(b, p, "theme", "sy搜", true).Html);
+        s = Find(b, p, "theme", "sy搜乙", true);
+        Assert.True(!s.Html.Contains("SY搜甲") && s.Html.Contains("SY搜乙"));
         s = Find(b, p, "edate", "是", false);
-        Assert.True(!s.Html.Contains("H6搜甲") && s.Html.Contains("H6搜乙"));
+        Assert.True(!s.Html.Contains("SY搜甲") && s.Html.Contains("SY搜乙"));
         s = Find(b, p, "edate", "不是", true);
-        Assert.True(s.Html.Contains("H6搜甲") && !s.Html.Contains("H6搜乙"));
-        Assert.Equal("提示：请选择起始时间", Find(b, p, "theme", "h6搜", false, "").Text("lbl_state"));
-        Assert.Equal("提示：请选择截止时间", Find(b, p, "theme", "h6搜", true, "2021-01-01").Text("lbl_state"));
-        s = Find(b, p, "theme", "h6搜", false, "2021-01-01", "2021-12-31");
-        Assert.True(!s.Html.Contains("H6搜甲") && s.Html.Contains("H6搜乙"));
+        Assert.True(s.Html.Contains("SY搜甲") && !s.Html.Contains("SY搜乙"));
+        Assert.Equal("提示：请选择起始时间", Find(b, p, "theme", "sy搜", false, "").Text("lbl_state"));
+        Assert.Equal("提示：请选择截止时间", Find(b, p, "theme", "sy搜", true, "2021-01-01").Text("lbl_state"));
+        s = Find(b, p, "theme", "sy搜", false, "2021-01-01", "2021-12-31");
+        Assert.True(!s.Html.Contains("SY搜甲") && s.Html.Contains("SY搜乙"));
     }
 
     [Fact]
     public void NoticeExportGivesTheShownRowsAsXls()
     {
-        Notice("H6导出", "h6_exp", DateTime.Now, new DateTime(2099, 1, 1));
-        Notice("H6不导", "h6_oth", DateTime.Now, new DateTime(2099, 1, 1));
+        Notice("SY导出", "sy_exp", DateTime.Now, new DateTime(2099, 1, 1));
+        Notice("SY不导", "sy_oth", DateTime.Now, new DateTime(2099, 1, 1));
         Browser b = site.Browser("admin");
-        Page p = b.Post(Find(b, b.Post(b.Get(N), "img_open"), "person", "h6_exp", false), "ImageButton3");
+        Page p = b.Post(Find(b, b.Post(b.Get(N), "img_open"), "person", "sy_exp", false), "ImageButton3");
         Assert.Contains(".xls", p.Disposition);
         Assert.Contains("创建人", p.Html);
-        Assert.Contains("H6导出", p.Html);
-        Assert.DoesNotContain("H6不导", p.Html);
+        Assert.Contains("SY导出", p.Html);
+        Assert.DoesNotContain("SY不导", p.Html);
     }
 
     [Fact]
     public void RoleRightsPerCategoryAreInsertedThenUpdated()
     {
-        int none = site.Insert("insert into vtRole (roleName) values ('h6_none')");
-        int mgr = site.Insert("insert into vtRole (roleName,userRoleMgt) values ('h6_mgr',1)");
-        int role = site.Insert("insert into vtRole (roleName) values ('h6_target')");
-        site.Exec("insert into vtUser (loginid,uname,roleid,state) values ('h6_none','无权',@p0,1),('h6_mgr','管理',@p1,1)", none, mgr);
-        int t = site.Insert("insert into vtTree (treeName,parentId,folderName) values ('H6权限类','K0','h6qx')");
+        int none = site.Insert("insert into vtRole (roleName) values ('sy_none')");
+        int mgr = site.Insert("insert into vtRole (roleName,userRoleMgt) values ('sy_mgr',1)");
+        int role = site.Insert("insert into vtRole (roleName) values ('sy_target')");
+        site.Exec("insert into vtUser (loginid,uname,roleid,state) values ('sy_none','无权',@p0,1),('sy_mgr','管理',@p1,1)", none, mgr);
+        int t = site.Insert("insert into vtTree (treeName,parentId,folderName) values ('SY权限类','K0','syqx')");
         site.Exec("insert into vtfile_power (roleid,treeid,reads) values (@p0,@p1,1)", mgr, t);
-        Assert.Contains("NoAuthority.aspx", site.Browser("h6_none").Get(R + role).Location);
+        Assert.Contains("NoAuthority.aspx", site.Browser("sy_none").Get(R + role).Location);
 
-        Browser b = site.Browser("h6_mgr");
+        Browser b = site.Browser("sy_mgr");
         Page p = b.Get(R + role);
-        Assert.Equal("h6_target", p.Text("Label4"));
+        Assert.Equal("sy_target", p.Text("Label4"));
         Assert.Equal("请选择文件分类！", b.Post(p, "Button1").Text("Label3"));
         p = b.PostBack(p, "TreeView1", "sel|0");
-        Assert.Equal("H6权限类", p.Text("Label2"));
+        Assert.Equal("SY权限类", p.Text("Label2"));
         Assert.Equal(0, Checked(p));
         p = b.PostBack(p, "chk_allXX", "", "TextBox1", t.ToString(), "chk_allXX", "on");
         Assert.Equal(23, Checked(p));
@@ -119,15 +119,15 @@ public class SystemTests
     [Fact]
     public void BackupPageRefusesSavingToOthersThanTheSystemAdministrator()
     {
-        int r = site.Insert("insert into vtRole (roleName,othersMgt) values ('h6_bkrole',1)");
-        site.Exec("insert into vtUser (loginid,uname,roleid,state) values ('h6_bk','备份',@p0,1)", r);
-        Page p = site.Browser("h6_bk").Get(B);
+        int r = site.Insert("insert into vtRole (roleName,othersMgt) values ('sy_bkrole',1)");
+        site.Exec("insert into vtUser (loginid,uname,roleid,state) values ('sy_bk','备份',@p0,1)", r);
+        Page p = site.Browser("sy_bk").Get(B);
         Assert.Equal("只有系统管理员才能备份系统数据！", p.Text("lbl_state"));
         Assert.Matches("name=\"btn_save\"[^>]*disabled", p.Html);
-        string root = site.Dir + "/h6no/";
+        string root = site.Dir + "/syno/";
         Directory.CreateDirectory(root);
         site.Exec("delete from b_data; insert into b_data (b_path,b_days,ftp_path,folder_path) values (@p0,1,@p1,@p2)", root, site.Web + "/ftpFiles/", site.Web + "/folderFiles/");
-        Browser b = site.Browser("h6_bk");
+        Browser b = site.Browser("sy_bk");
         Assert.Equal("只有系统管理员才能备份系统数据！", b.Post(p, "btn_backup").Text("lbl_state"));
         Assert.Empty(Directory.GetDirectories(root));
         Assert.Equal("只有系统管理员才能备份系统数据！", b.Post(p, "btn_save", "txt_goalPath", site.Dir).Text("lbl_state"));
@@ -137,7 +137,7 @@ public class SystemTests
     [Fact]
     public void BackupSettingsLoadAndSave()
     {
-        string root = site.Dir + "/h6set";
+        string root = site.Dir + "/syset";
         Directory.CreateDirectory(root);
         site.Exec("delete from b_data");
         Browser b = site.Browser("admin");
@@ -160,20 +160,20 @@ public class SystemTests
     [Fact]
     public void ManualBackupCopiesFilesAndDatabaseAndRemovesTheExpiredCopies()
     {
-        string root = site.Dir + "/h6bak/";
+        string root = site.Dir + "/sybak/";
         DateTime d = DateTime.Now;
         string today = d.ToString("yyyy-M-d"), old = d.AddDays(-1).ToString("yyyy-M-d");
-        foreach (string f in new[] { site.Web + "/folderFiles/h6bk/a.txt", site.Web + "/ftpFiles/h6bk/b.txt", root + "folder-" + old + "/x", root + "ftp-" + old + "/x", root + "database-" + old + "/x" })
+        foreach (string f in new[] { site.Web + "/folderFiles/sybk/a.txt", site.Web + "/ftpFiles/sybk/b.txt", root + "folder-" + old + "/x", root + "ftp-" + old + "/x", root + "database-" + old + "/x" })
         {
             Directory.CreateDirectory(Path.GetDirectoryName(f));
-            File.WriteAllText(f, "h6");
+            File.WriteAllText(f, "sy");
         }
         Browser b = site.Browser("admin");
         Page p = b.Post(b.Get(B), "btn_save", "txt_goalPath", root, "dropd_days", "1");
         p = b.Post(p, "btn_backup", "txt_goalPath", root, "dropd_days", "1");
         Assert.Equal("提示：手工备份数据成功！", p.Text("lbl_state"));
-        Assert.Equal("h6", File.ReadAllText(root + "folder-" + today + "/h6bk/a.txt"));
-        Assert.Equal("h6", File.ReadAllText(root + "ftp-" + today + "/h6bk/b.txt"));
+        Assert.Equal("sy", File.ReadAllText(root + "folder-" + today + "/sybk/a.txt"));
+        Assert.Equal("sy", File.ReadAllText(root + "ftp-" + today + "/sybk/b.txt"));
         Assert.StartsWith("SQLite format 3", File.ReadAllText(root + "database-" + today + "/vtonepdm_backup.mdf"));
         Assert.False(Directory.Exists(root + "folder-" + old) || Directory.Exists(root + "ftp-" + old) || Directory.Exists(root + "database-" + old));
     }
